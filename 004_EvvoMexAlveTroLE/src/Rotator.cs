@@ -43,7 +43,7 @@ namespace EvvoMex.AlveTroLE
 		public Rotator(int instanceID)
 		{
 			InstaceID = instanceID;
-			SettingsStorage = new InstancedSettings(instanceID, DriverGUID);
+			SettingsStorage = new InstancedSettings(instanceID, AttributeAccess.GetDriverGuid(typeof (Rotator)));
 			
 			RotatorManager = new Jalrobex.PyxisLE.Rotators();
 			myRotator = null;

@@ -7,7 +7,7 @@ using Owin;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
-using Jalrobex.Utilities;
+using EvvoMex.Utilities;
 using EvvoMex.Rotator;
 using EvvoMex.Device;
 using System.Threading.Tasks;

@@ -38,7 +38,7 @@ namespace EvvoMex.RotatorServer
             {
                 try
                 {
-                    RotatorInstances.Add(new KeyValuePair<RotatorInstance, RotatorTimer>(id, new RotatorTimer(DriverAccess.Rotator.GetInstance(id.DriverGUID, id.InstanceID))));
+                    RotatorInstances.Add(new KeyValueSerial<RotatorInstance, RotatorTimer>(id, new RotatorTimer(DriverAccess.Rotator.GetInstance(id.DriverGUID, id.InstanceID))));
                 }
                 catch
                 {
@@ -196,10 +196,10 @@ namespace EvvoMex.RotatorServer
                 // and the driver table in step.
                 if (RotatorInstanceIDs.Contains(ri) || RotatorInstances.ContainsKey(ri))
                     throw new Exception("Creating new instance failed. Instance already exists.");
-                RotatorInstanceIDs.Add(ri);
-                // Driver creation can throw after the ID was added to RotatorInstanceIDs; the
+                // Driver creation can throw before the ID is added to RotatorInstanceIDs; the
                 // exception propagates before the list is saved.
-                RotatorInstances.Add(new KeyValuePair<RotatorInstance, RotatorTimer>(ri, new RotatorTimer(DriverAccess.Rotator.GetInstance(ri.DriverGUID, ri.InstanceID))));
+                RotatorInstances.Add(new KeyValueSerial<RotatorInstance, RotatorTimer>(ri, new RotatorTimer(DriverAccess.Rotator.GetInstance(ri.DriverGUID, ri.InstanceID))));
+                RotatorInstanceIDs.Add(ri);
                 SaveInstances();
                 return ri;
             }

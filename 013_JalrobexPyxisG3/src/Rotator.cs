@@ -256,6 +256,21 @@ namespace Jalrobex.PyxisG3
 			InvalidateConfiguration();
 		}
 
+		/// <summary>
+		/// Moves to an instrument position angle in thousandths of a degree.
+		/// </summary>
+		public void MoveToRotator(int position)
+		{
+			TransactCommand("DOMOVA", position);
+			InvalidateStatus();
+		}
+
+		public void Park()
+		{
+			TransactCommand("DOPARK");
+			InvalidateStatus();
+		}
+
 		public void Reboot()
 		{
 			// The restart goes to the hub's own identifier rather than this rotator's.
