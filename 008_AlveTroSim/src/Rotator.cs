@@ -218,7 +218,7 @@ namespace AlveTro.Sim
         /// </summary>
         public void SetConnection(ConnectionTypes connectionMode, string connectionString) // Not pure ASCOM
         {
-            if (connectionMode != this.ConnectionMode) { throw new Interfaces.InvalidModeException(); }
+            if (connectionMode != this.ConnectionMode) { throw new InvalidModeException(); }
         }
 
         public override float Offset { get; set; }

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using ASCOM;
 using ASCOM.Utilities;
 using System.Linq;
+using Jalrobex;
 using Jalrobex.Windows;
 using Pyxis.DeviceManager;
 using EvvoMex.Utilities;

@@ -1,5 +1,6 @@
 using ASCOM.DeviceInterface;
 using ASCOM.Utilities;
+using EvvoMex.Utilities;
 using Jalrobex.Interfaces;
 using Pyxis.DeviceManager;
 using System;
@@ -138,10 +139,9 @@ namespace ASCOM.AlveTro.Instance
         {
             try
             {
-                // The client is released from the manager before the shared Pyxis object is
-                // disposed.
+                // Only this client is released; the shared Pyxis object stays with the manager for
+                // the instance's other and later clients.
                 manager.DisconnectClient(clientId);
-                myRotator.Dispose();
             }
             catch
             {
