@@ -36,7 +36,9 @@ namespace Jalrobex.DriverAccess
                 // ProcessName has no ".exe" suffix, so the name must match exactly as written.
                 Process serverProcess = Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
 
-                if (serverProcess != null)
+                // Under Mono a managed program's process is named after the runtime, so there the
+                // probe alone decides.
+                if (serverProcess != null || NetworkHelpers.IsMono)
                 {
                     //Server is possibly working. Let's just try it.
 

@@ -30,9 +30,10 @@ namespace Jalrobex.DriverAccess
             }
             else
             {
-                // Under Mono, reachability means the root route returns a non-null body through
-                // the shared client.
-                var obj = APIAccess.Access.Get<object>(new RestSharp.RestRequest(""));
+                // Under Mono, reachability means the given address returns a non-null body.
+                var response = new RestSharp.RestClient(url) { Timeout = 4000 }.Execute(new RestSharp.RestRequest(""));
+                ResponseExceptionChecker.Check(response);
+                var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<object>(response.Content);
                 if (obj != null)
                     return true;
                 else

@@ -1,6 +1,5 @@
 using EvvoMex.Device;
 using EvvoMex.Rotator;
-using Jalrobex.EventLogger;
 using RestSharp;
 using System;
 using System.Collections;
@@ -103,7 +102,9 @@ namespace Jalrobex.DriverAccess
                 {
                     Process.GetProcesses();
                     Process SearchProcess = Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
-                    if (SearchProcess != null)
+                    // Under Mono a managed program's process is named after the runtime, so there
+                    // the probe alone decides.
+                    if (SearchProcess != null || NetworkHelpers.IsMono)
                     {
                         try
                         {

@@ -53,7 +53,9 @@ namespace Jalrobex.DriverAccess
                 // The service is started only when no process with this name is running.
                 var ServerProcess = System.Diagnostics.Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
 
-                if (ServerProcess == null)
+                // Under Mono a managed program's process is named after the runtime, so there the
+                // service is not looked for.
+                if (ServerProcess == null && !NetworkHelpers.IsMono)
                 {
                     try
                     {

@@ -111,7 +111,8 @@ namespace Jalrobex.NetworkHelpers
 
         static void SendDiscoveryMessageMono()
         {
-
+            var SendBytes = Encoding.ASCII.GetBytes(DiscoveryMessage);
+            GlobalUDP.UDPClient.Send(SendBytes, SendBytes.Length, GlobalUDP.EP);
         }
 
         static string hostName = string.Empty;

@@ -156,6 +156,7 @@ namespace Jalrobex.PyxisABS.Setup
 
         void usl(string s)
         {
+            labelStatus.Text = s;
             Application.DoEvents();
         }
 
