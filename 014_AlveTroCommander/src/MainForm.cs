@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Jalrobex;
 using Jalrobex.Interfaces;
 using AlveTro.Commander.Forms;
 using AlveTro.Commander.Properties;
@@ -509,9 +510,9 @@ namespace AlveTro.Commander
         {
             try
             {
-                // Returns when no rotator control exists, so ticks stay harmless until one is
-                // built.
-                if (rotatorControl == null)
+                // Returns when no rotator control or no window exists, so ticks stay harmless
+                // until both are built and after the window is gone.
+                if (rotatorControl == null || !IsHandleCreated)
                     return;
                 
                 statusUpdater su = rotatorControl.updateStatusRot;
@@ -604,6 +605,10 @@ namespace AlveTro.Commander
 
         private void viewItemToolStripMenuItem_CheckStateChanged(object sender, EventArgs e)
         {
+            Properties.Settings.Default.DisplayPositionAndTemperature = positionAndTemperatureToolStripMenuItem.Checked;
+            Properties.Settings.Default.RelativeRotatorAdjust = relativeRotatorAdjustToolStripMenuItem.Checked;
+            Properties.Settings.Default.AbsoluteRotatorAdjust = absoluteRotatorAdjustToolStripMenuItem.Checked;
+            Properties.Settings.Default.DisplayRotator = rotatorGraphicToolStripMenuItem.Checked;
             Properties.Settings.Default.Save();
             rotatorControl.setFormHeight(positionAndTemperatureToolStripMenuItem.Checked, rotatorGraphicToolStripMenuItem.Checked, relativeRotatorAdjustToolStripMenuItem.Checked, absoluteRotatorAdjustToolStripMenuItem.Checked);
 
