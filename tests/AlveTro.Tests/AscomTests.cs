@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ASCOM.AlveTro;
@@ -227,6 +230,19 @@ namespace AlveTro.Tests
             }
             Assert.DoesNotContain(DefaultProgId, RegisteredProgIds());
             Assert.Throws<System.Runtime.InteropServices.COMException>(() => new ASCOM.Standard.COM.DriverAccess.Rotator(DefaultProgId));
+        }
+
+        [Fact]
+        public void A5_InstallerActionsStartRegasmWhichIsMissingHere()
+        {
+            // The installer is found in the exe as an install tool finds it; regasm exists on Windows only.
+            var type = typeof(Server).Assembly.GetTypes().Single(t => t.GetCustomAttributes(typeof(RunInstallerAttribute), false).Any(a => ((RunInstallerAttribute)a).RunInstaller));
+            var installer = Activator.CreateInstance(type);
+            foreach (string action in new[] { "Install", "Uninstall" })
+            {
+                var error = Assert.Throws<TargetInvocationException>(() => type.GetMethod(action).Invoke(installer, new object[] { new Hashtable() }));
+                Assert.IsType<Win32Exception>(error.InnerException);
+            }
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -19,73 +18,16 @@ using Xunit;
 
 namespace AlveTro.Tests
 {
+    // C1 against the real server process (see ServerTests) with a real LE instance.
     public class ClientTests : IDisposable
     {
         const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Static;
         static readonly Type Instanced = typeof(Jalrobex.DriverAccess.Rotator).Assembly.GetType("Jalrobex.DriverAccess.InstancedSettings");
-        static readonly RotatorInstance G3 = new RotatorInstance(new Guid("6B7F36F6-162A-462C-880A-9F646C63817B"), 0);
-        const string Base = "/EvvoMex/Pyxis/V1/api/Rotator/";
-
-        /// <summary>A rotator server on 127.0.0.1 that answers GETs from Routes and stores PUT bodies there.</summary>
-        class FakeServer : IDisposable
-        {
-            readonly HttpListener listener = new HttpListener();
-            public readonly Dictionary<string, string> Routes = new Dictionary<string, string>();
-            public string this[string route] { get { lock (Routes) return Routes[route]; } }
-
-            public FakeServer(int port, RotatorInstance listed, RotatorInstance byDefault)
-            {
-                string i = listed.DriverGUID + "/" + listed.InstanceID + "/";
-                Routes[""] = JsonConvert.SerializeObject(new[] { listed });
-                Routes["Instances/Default/"] = JsonConvert.SerializeObject(byDefault);
-                Routes[i + "Connected/"] = "false";
-                Routes[i + "ConnectedCount/"] = "0";
-                Routes[i + "Position/"] = "5";
-                Routes[i + "IsMoving/"] = "false";
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Prefixes.Add("http://localhost:" + port + "/");
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
-            }
-
-            void Serve()
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext c;
-                    try { c = listener.GetContext(); } catch { return; }
-                    string route = c.Request.Url.AbsolutePath.Substring(Base.Length);
-                    string body = null;
-                    lock (Routes)
-                    {
-                        if (c.Request.HttpMethod == "PUT")
-                        {
-                            string value = new StreamReader(c.Request.InputStream).ReadToEnd();
-                            if (route.EndsWith("/Move/"))
-                            {
-                                string position = route.Replace("Move/", "Position/");
-                                Routes[position] = (float.Parse(Routes[position], CultureInfo.InvariantCulture) + float.Parse(value, CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
-                            }
-                            else
-                                Routes[route] = value;
-                            body = "";
-                        }
-                        else
-                            Routes.TryGetValue(route, out body);
-                    }
-                    c.Response.StatusCode = body == null ? 404 : 200;
-                    byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
-                    c.Response.ContentType = "application/json";
-                    c.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    c.Response.Close();
-                }
-            }
-
-            public void Dispose() { listener.Close(); }
-        }
+        static readonly RotatorInstance LE = new RotatorInstance(new Guid(ServerTests.LE), 0);
+        readonly ServerTests host = new ServerTests();
 
         /// <summary>Points this process's client settings at localhost or 127.0.0.1 and port, as the server settings form saves them.</summary>
-        static void PointClientAt(int port, RotatorInstance mine, bool localHost = false)
+        internal static void PointClientAt(int port, RotatorInstance mine, bool localHost = false)
         {
             var settings = (SettingsData)Instanced.GetProperty("Settings", Hidden).GetValue(null);
             settings.UseLocalHost = localHost;
@@ -95,58 +37,79 @@ namespace AlveTro.Tests
             Instanced.GetMethod("Save", Hidden).Invoke(null, null);
         }
 
-        public void Dispose()
+        internal static void ForgetClientSettings()
         {
             string file = (string)Instanced.GetField("dataPath", Hidden).GetValue(null) + Instanced.GetProperty("ProcessNameHash", Hidden).GetValue(null)
                 + "-" + Instanced.GetProperty("InstanceID", Hidden).GetValue(null) + ".xml";
             if (File.Exists(file)) File.Delete(file);
         }
 
+        public void Dispose()
+        {
+            host.Dispose();
+            ForgetClientSettings();
+        }
+
+        static string Server(int port, string route) => ServerTests.Http("GET", ServerTests.Url(port, LE.DriverGUID + "/0/" + route));
+
+        static void WaitWhileMoving(Jalrobex.DriverAccess.Rotator rotator)
+        {
+            for (int i = 0; i < 200 && rotator.IsMoving; i++) Thread.Sleep(50);
+            Assert.False(rotator.IsMoving);
+        }
+
         [Fact]
         public void ExampleConnectsThroughTheDefaultInstanceMovesAndDisconnects()
         {
-            using (var server = new FakeServer(18210, G3, G3))
-            {
-                // The saved instance is not on the server, so the client takes the server's default.
-                PointClientAt(18210, new RotatorInstance(), localHost: true);
-                var rotator = new Jalrobex.DriverAccess.Rotator(false);
-                rotator.Connected = true;
-                rotator.Move(10f);
-                Assert.False(rotator.IsMoving);
-                Assert.Equal(15f, rotator.Position);
-                Assert.Equal("1", server[G3.DriverGUID + "/0/ConnectedCount/"]);
-                rotator.Connected = false;
-                Assert.Equal("false", server[G3.DriverGUID + "/0/Connected/"]);
-                Assert.Equal("0", server[G3.DriverGUID + "/0/ConnectedCount/"]);
-            }
+            host.StartServer(18220);
+            ServerTests.Http("GET", ServerTests.Url(18220, "Add/" + ServerTests.LE + "/"));
+            // The saved instance is not on the server, so the client takes the server's default.
+            PointClientAt(18220, new RotatorInstance(), localHost: true);
+            var rotator = new Jalrobex.DriverAccess.Rotator(false);
+            rotator.Connected = true;
+            Assert.Equal("1", Server(18220, "ConnectedCount/"));
+            rotator.Home();
+            WaitWhileMoving(rotator);
+            Assert.True(rotator.IsHomed);
+            rotator.MoveAbsolute(90);
+            WaitWhileMoving(rotator);
+            rotator.Move(-30);
+            WaitWhileMoving(rotator);
+            Assert.Equal(60f, rotator.Position, 3);
+            // The driver's refusal comes back as a 500 and is raised again here.
+            Assert.Contains("(Bogus) is not supported", Assert.ThrowsAny<Exception>(() => rotator.Action("Bogus", "")).Message);
+            rotator.Connected = false;
+            Assert.Equal("false", Server(18220, "Connected/"));
+            Assert.Equal("0", Server(18220, "ConnectedCount/"));
         }
 
         [Fact]
         public void DeviceStaysConnectedUntilTheLastClientLeaves()
         {
-            using (var server = new FakeServer(18211, G3, G3))
-            {
-                PointClientAt(18211, G3);
-                var first = new Jalrobex.DriverAccess.Rotator(false);
-                var second = new Jalrobex.DriverAccess.Rotator(false);
-                first.Connected = true;
-                second.Connected = true;
-                first.Connected = true;
-                Assert.Equal("2", server[G3.DriverGUID + "/0/ConnectedCount/"]);
-                first.Connected = false;
-                Assert.Equal("true", server[G3.DriverGUID + "/0/Connected/"]);
-                Assert.False(first.Connected);
-                Assert.True(second.Connected);
-                second.Connected = false;
-                Assert.Equal("false", server[G3.DriverGUID + "/0/Connected/"]);
-                Assert.Equal("0", server[G3.DriverGUID + "/0/ConnectedCount/"]);
-            }
+            // The server answers on 127.0.0.1 too, and the client goes there by address.
+            ServerTests.Run("-Config -UseRemoteIP");
+            host.StartServer(18221);
+            ServerTests.Http("GET", ServerTests.Url(18221, "Add/" + ServerTests.LE + "/"));
+            PointClientAt(18221, LE);
+            var first = new Jalrobex.DriverAccess.Rotator(false);
+            var second = new Jalrobex.DriverAccess.Rotator(false);
+            first.Connected = true;
+            second.Connected = true;
+            first.Connected = true;
+            Assert.Equal("2", Server(18221, "ConnectedCount/"));
+            first.Connected = false;
+            Assert.Equal("true", Server(18221, "Connected/"));
+            Assert.False(first.Connected);
+            Assert.True(second.Connected);
+            second.Connected = false;
+            Assert.Equal("false", Server(18221, "Connected/"));
+            Assert.Equal("0", Server(18221, "ConnectedCount/"));
         }
 
         [Fact]
         public void WithTheServerDownCallsFail()
         {
-            PointClientAt(18212, G3);
+            PointClientAt(18222, LE);
             var rotator = new Jalrobex.DriverAccess.Rotator(false);
             Assert.ThrowsAny<Exception>(() => rotator.Position);
             Assert.ThrowsAny<Exception>(() => rotator.Connected = true);

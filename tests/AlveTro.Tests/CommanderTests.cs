@@ -86,7 +86,7 @@ namespace AlveTro.Tests
                     Handler(form, "homeRotatorToolStripMenuItem_Click");
                     WaitFor(() => !control.myRot.IsHoming && !control.myRot.IsMoving);
                     Assert.True(control.myRot.IsHomed);
-                    Assert.Equal(0f, control.myRot.Position, 1);
+                    Assert.Equal(0f, control.myRot.MechanicalPosition, 1);
 
                     Handler(form, "Form1_Load");
                     Handler(form, "showAllToolStripMenuItem_Click_1");

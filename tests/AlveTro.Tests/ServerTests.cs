@@ -9,10 +9,10 @@ using Xunit;
 namespace AlveTro.Tests
 {
     // Runs EvvoMex.RotatorServer.exe as a user would. It keeps its files in the machine-wide data folder,
-    // so each test saves them first and puts them back after.
+    // so each test saves them first and puts them back after. The client tests use an instance of it the same way.
     public class ServerTests : IDisposable
     {
-        const string LE = "0ffade69-dfdf-4b74-b8f1-98e33a73ae9d";
+        internal const string LE = "0ffade69-dfdf-4b74-b8f1-98e33a73ae9d";
         static readonly string DataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Jalrobex", "PyxisData");
         static readonly string[] Files = { "ServerSettings.xml", "InstanceData.xml" };
         readonly byte[][] saved = new byte[Files.Length][];
@@ -50,7 +50,7 @@ namespace AlveTro.Tests
             return p;
         }
 
-        static string Run(string args)
+        internal static string Run(string args)
         {
             var p = Start(args);
             string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
@@ -58,9 +58,9 @@ namespace AlveTro.Tests
             return output;
         }
 
-        static string Url(int port, string route) => "http://localhost:" + port + "/EvvoMex/Pyxis/V1/api/Rotator/" + route;
+        internal static string Url(int port, string route) => "http://localhost:" + port + "/EvvoMex/Pyxis/V1/api/Rotator/" + route;
 
-        void StartServer(int port)
+        internal void StartServer(int port)
         {
             Run("-Config -Port:" + port);
             server = Start("");
@@ -71,7 +71,7 @@ namespace AlveTro.Tests
             }
         }
 
-        static string Http(string method, string url, string body = null)
+        internal static string Http(string method, string url, string body = null)
         {
             using (var client = new WebClient())
             {
