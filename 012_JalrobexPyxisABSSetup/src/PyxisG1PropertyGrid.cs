@@ -6,11 +6,12 @@ using EvvoMex.Rotator;
 namespace Jalrobex.PyxisABS.Setup
 {
     /// <summary>
-    /// The Gen 1 rotator's settings, read from or written to the device on every access.
+    /// The Gen 1 rotator's settings, read from or written to the device on every access; the LE grid
+    /// adds its own to these.
     /// </summary>
     class PyxisG1PropertyGrid
     {
-        private IRotator myPyxis;
+        protected IRotator myPyxis;
 
         public PyxisG1PropertyGrid(IRotator somePyxis)
         {
@@ -20,7 +21,7 @@ namespace Jalrobex.PyxisABS.Setup
 
         [DisplayName("Resolution (steps/Rev)")]
         [Category("Device Properties"), Description("The number of stepper motor steps per one revolution of the rotator")]
-        public int Resolution
+        public virtual int Resolution
         {
             get
             {
@@ -74,7 +75,7 @@ namespace Jalrobex.PyxisABS.Setup
         }
 
         #region private methods
-        private void CheckIfConnected()
+        protected void CheckIfConnected()
         {
             if (!myPyxis.Connected) { throw new Exception("Not Connected"); }
         }

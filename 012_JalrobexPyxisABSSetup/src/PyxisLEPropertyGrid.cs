@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Windows.Forms;
 using EvvoMex.Rotator;
 
 namespace Jalrobex.PyxisABS.Setup
@@ -9,19 +8,15 @@ namespace Jalrobex.PyxisABS.Setup
     /// The LE rotator's settings, read from or written to the device on every access through the
     /// driver's actions.
     /// </summary>
-    class PyxisLEPropertyGrid
+    class PyxisLEPropertyGrid : PyxisG1PropertyGrid
     {
-        private IRotator myPyxis;
-
-        public PyxisLEPropertyGrid(IRotator somePyxis)
+        public PyxisLEPropertyGrid(IRotator somePyxis) : base(somePyxis)
         {
-            myPyxis = somePyxis;
-            if (!myPyxis.Connected) { throw new ApplicationException("You must connect to the Pyxis before you can access its settings."); }
         }
 
         [DisplayName("Resolution (steps/Rev)")]
         [Category("Device Properties"), Description("The number of stepper motor steps per one revolution of the rotator")]
-        public int Resolution
+        public override int Resolution
         {
             get
             {
@@ -49,29 +44,6 @@ namespace Jalrobex.PyxisABS.Setup
             {
                 CheckIfConnected();
                 return myPyxis.Action("GetSerialNumber", String.Empty);
-            }
-        }
-
-        [DisplayName("Reverse")]
-        [Category("Device Settings"), Description("Select if the direction for positive moves is reversed or normal.")]
-        public bool Reverse
-        {
-            get
-            {
-                CheckIfConnected();
-                return myPyxis.Reverse;
-            }
-            set
-            {
-                try
-                {
-                    CheckIfConnected();
-                }
-                catch
-                {
-                    return;
-                }
-                myPyxis.Reverse = value;
             }
         }
 
@@ -143,33 +115,5 @@ namespace Jalrobex.PyxisABS.Setup
                 myPyxis.Action("SetBacklashEnabled", value.ToString());
             }
         }
-
-        [DisplayName("Park Position (°)")]
-        [Category("Device Settings"), Description("Enter the position the rotator will travel to when parking")]
-        public float ParkPosition
-        {
-            get
-            {
-                return myPyxis.ParkPosition;
-            }
-            set
-            {
-                try
-                {
-                    myPyxis.ParkPosition = value % 360.0f;
-                }
-                catch (Exception ex)
-                {
-                    MessageBox.Show("An error occurred setting the property. The details follow: " + Environment.NewLine + Environment.NewLine + ex.Message);
-                }
-            }
-        }
-
-        #region private methods
-        private void CheckIfConnected()
-        {
-            if (!myPyxis.Connected) { throw new Exception("Not Connected"); }
-        }
-        #endregion
     }
 }
