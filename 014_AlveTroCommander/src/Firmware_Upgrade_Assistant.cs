@@ -153,6 +153,7 @@ namespace AlveTro.Commander
 					if (this.CurrentFirmwareVersion.CompareTo(latestVersion) >= 0 && MessageBox.Show("The firmware you have currently installed is already the latest version. Are you sure you want to continue?", "Warning", MessageBoxButtons.YesNo) == DialogResult.No)
 					{
 						this.Close();
+						return;
 					}
 				}
 			}
@@ -189,6 +190,7 @@ namespace AlveTro.Commander
 					EventLogger.LogMessage(ex2.ToString(), TraceLevel.Error);
 					MessageBox.Show("The auto-download file could not be found on the web server. Please contact Jalrobex/Nordwell technical support for the most recent hex file.", "Download Not Found");
 					this.Close();
+					return;
 				}
 
 				webClient.DownloadFileCompleted += this.webClient_DownloadFileCompleted;

@@ -103,6 +103,7 @@ namespace AlveTro.Commander
                     {
                     }
                     Close();
+                    return;
                 }
         
             }
@@ -118,6 +119,7 @@ namespace AlveTro.Commander
                 {
                 }
                 Close();
+                return;
             }
      
             
@@ -328,8 +330,10 @@ namespace AlveTro.Commander
                 absoluteRotatorAdjustToolStripMenuItem.Checked = AlveTro.Commander.Properties.Settings.Default.AbsoluteRotatorAdjust;
                 alwaysOnTopToolStripMenuItem.Checked = AlveTro.Commander.Properties.Settings.Default.AlwaysOnTop;
                 rotatorGraphicToolStripMenuItem.Checked = AlveTro.Commander.Properties.Settings.Default.DisplayRotator;
+                // The panels were laid out from the default states; they now follow the saved ones.
+                rotatorControl.setFormHeight(positionAndTemperatureToolStripMenuItem.Checked, rotatorGraphicToolStripMenuItem.Checked, relativeRotatorAdjustToolStripMenuItem.Checked, absoluteRotatorAdjustToolStripMenuItem.Checked);
                 // Handlers are attached only after the saved states are applied. Restoring them
-                // therefore fires no Save or setFormHeight.
+                // therefore fires no Save.
                 positionAndTemperatureToolStripMenuItem.CheckedChanged += viewItemToolStripMenuItem_CheckStateChanged;
                 rotatorGraphicToolStripMenuItem.CheckedChanged += viewItemToolStripMenuItem_CheckStateChanged;
                 alwaysOnTopToolStripMenuItem.CheckedChanged += viewItemToolStripMenuItem_CheckStateChanged;
@@ -538,6 +542,9 @@ namespace AlveTro.Commander
             }
             catch (Exception ex)
             {
+                // A tick that fails because the window closed meanwhile has nothing to report.
+                if (!IsHandleCreated)
+                    return;
                 // Any failure during a tick first forces the control into its disconnected state
                 // on the UI thread. Only then is the error reported.
                 statusUpdater su = rotatorControl.ForceDisconnect;

@@ -13,7 +13,10 @@ namespace AlveTro.Commander
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new MainForm());
+            // The form closes itself when it cannot create the ASCOM connection; it is then not run.
+            var mainForm = new MainForm();
+            if (!mainForm.IsDisposed)
+                Application.Run(mainForm);
         }
     }
 }

@@ -88,15 +88,17 @@ namespace AlveTro.Tests
                     Assert.True(control.myRot.IsHomed);
                     Assert.Equal(0f, control.myRot.MechanicalPosition, 1);
 
+                    // A saved View choice is applied to the panels when the window loads.
+                    var settings = typeof(MainForm).Assembly.GetType("AlveTro.Commander.Properties.Settings").GetProperty("Default").GetValue(null);
+                    settings.GetType().GetProperty("DisplayRotator").SetValue(settings, false);
                     Handler(form, "Form1_Load");
-                    Handler(form, "showAllToolStripMenuItem_Click_1");
-                    var height = form.Height;
-                    Field<ToolStripMenuItem>(form, "rotatorGraphicToolStripMenuItem").Checked = false;
                     var withoutGraphic = form.Height;
-                    Assert.True(withoutGraphic < height);
                     Handler(form, "showAllToolStripMenuItem_Click_1");
                     Assert.True(Field<ToolStripMenuItem>(form, "rotatorGraphicToolStripMenuItem").Checked);
                     Assert.True(form.Height > withoutGraphic);
+                    Field<ToolStripMenuItem>(form, "rotatorGraphicToolStripMenuItem").Checked = false;
+                    Assert.Equal(withoutGraphic, form.Height);
+                    Handler(form, "showAllToolStripMenuItem_Click_1");
 
                     Handler(form, "disconnectRotToolStripMenuItem_Click");
                     Assert.False(control.myRot.Connected);
