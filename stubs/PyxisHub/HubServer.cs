@@ -1,4 +1,4 @@
-// Stands in for the Pyxis G3 hub (a device): serves the hub protocol of G3-PROTOCOL.md over TCP
+// Stands in for the Pyxis G3 hub (a device): serves the G3 hub protocol of 013 Jalrobex.PyxisG3 over TCP
 // on 127.0.0.1, one shared hub with rotator R1, to any number of connections.
 using System;
 using System.Collections.Generic;
