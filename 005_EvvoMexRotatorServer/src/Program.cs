@@ -18,7 +18,8 @@ namespace EvvoMex.RotatorServer
 {
     class Program
     {
-        static Mutex mutex = new Mutex(true, "{B9CBFB4D-2DDF-49DD-A3D0-78B72AF24123}");
+        static Mutex mutex = new Mutex(false, "{B9CBFB4D-2DDF-49DD-A3D0-78B72AF24123}");
+        static bool mutexOwned;
 
         [STAThread]
         static int Main(string[] args)
@@ -37,7 +38,8 @@ namespace EvvoMex.RotatorServer
                 }
 
                 // Only one instance of the server may talk to the devices at a time.
-                if (mutex.WaitOne(TimeSpan.Zero, true))
+                mutexOwned = mutex.WaitOne(TimeSpan.Zero, true);
+                if (mutexOwned)
                 {
                     return (int)HostFactory.Run(x =>
                     {   
@@ -70,7 +72,9 @@ namespace EvvoMex.RotatorServer
             {
                 try
                 {
-                    mutex.ReleaseMutex();
+                    // Only the copy that took the mutex may release it.
+                    if (mutexOwned)
+                        mutex.ReleaseMutex();
                 }
                 catch (Exception ex)
                 {
@@ -135,7 +139,7 @@ namespace EvvoMex.RotatorServer
             startOptions.Urls.Add("http://localhost:" + ServerSettings.Default.Port + "/EvvoMex/Pyxis/V1");
 
             if (ServerSettings.Default.UseLocalHost == false)
-                startOptions.Urls.Add("http://127.0.0.1:" + ServerSettings.Default.Port + "/EvvoMex/Pyxis/V1");
+                startOptions.Urls.Add("http://+:" + ServerSettings.Default.Port + "/EvvoMex/Pyxis/V1");
 
             _webApp = WebApp.Start<StartUp>(startOptions);
 
@@ -282,7 +286,7 @@ namespace EvvoMex.RotatorServer
 
         // api/Rotator/{driverGUID}/{instanceID}/SetupDialog/
         [Route("api/Rotator/{driverGUID}/{instanceID}/SetupDialog/")]
-        public async void GetSetupDialog(string driverGUID, int instanceID)
+        public async Task GetSetupDialog(string driverGUID, int instanceID)
         {
             try
             {

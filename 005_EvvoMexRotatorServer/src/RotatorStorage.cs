@@ -60,7 +60,9 @@ namespace EvvoMex.RotatorServer
         {
             try
             {
-                foreach (var id in RotatorInstanceIDs)
+                // Iterates over a copy, as the constructor does, because a request thread may add
+                // or delete an instance meanwhile.
+                foreach (var id in new List<RotatorInstance>(RotatorInstanceIDs))
                 {
                     try
                     {

@@ -1,5 +1,5 @@
 // Stand-in for OWIN self-hosting (Microsoft.Owin.Hosting): StartOptions and WebApp.Start serve the
-// application's handler on each URL with an HttpListener.
+// application's handler on each URL with an HttpListener; a "+" or "*" host means every address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +36,9 @@ namespace Microsoft.Owin.Hosting
             var host = new ListenerHost(app.Handler);
             try
             {
-                foreach (string url in options.Urls)
+                // A URL on every address goes first: as under http.sys it also serves the other URLs
+                // of its port, which an HttpListener here cannot bind beside it.
+                foreach (string url in options.Urls.OrderBy(u => ListenerHost.OnEveryAddress(u) ? 0 : 1))
                     host.Listen(url);
             }
             catch
@@ -52,18 +54,29 @@ namespace Microsoft.Owin.Hosting
     {
         readonly HttpMessageInvoker invoker;
         readonly List<HttpListener> listeners = new List<HttpListener>();
+        readonly HashSet<int> everyAddressPorts = new HashSet<int>();
 
         internal ListenerHost(HttpMessageHandler handler)
         {
             invoker = new HttpMessageInvoker(handler, true);
         }
 
+        static string HostOf(string url) => url.Split('/')[2].Split(':')[0];
+
+        internal static bool OnEveryAddress(string url) => HostOf(url) == "+" || HostOf(url) == "*";
+
         internal void Listen(string url)
         {
-            var uri = new Uri(url);
+            // Uri cannot parse a "+" or "*" host; the HttpListener takes "+" for every address.
+            bool everyAddress = OnEveryAddress(url);
+            var uri = new Uri(everyAddress ? url.Replace("//" + HostOf(url) + ":", "//localhost:") : url);
+            if (!everyAddress && everyAddressPorts.Contains(uri.Port))
+                return;
             string pathBase = uri.AbsolutePath.TrimEnd('/');
             var listener = new HttpListener();
-            listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + pathBase + "/");
+            listener.Prefixes.Add((everyAddress ? uri.Scheme + "://+:" + uri.Port : uri.GetLeftPart(UriPartial.Authority)) + pathBase + "/");
+            if (everyAddress)
+                everyAddressPorts.Add(uri.Port);
             listeners.Add(listener);
             try
             {

@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json;
 using Xunit;
@@ -131,6 +134,19 @@ namespace AlveTro.Tests
         }
 
         [Fact]
+        public void RemoteIPServesOnTheMachinesOtherAddressesToo()
+        {
+            Run("-Config -UseRemoteIP");
+            StartServer(18105);
+            var address = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.OperationalStatus == OperationalStatus.Up)
+                .SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(a => a.Address)
+                .First(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a));
+            Assert.Equal("[]", Http("GET", Url(18105, "").Replace("localhost", address.ToString())));
+            Assert.Equal("[]", Http("GET", Url(18105, "")));
+            StopServer();
+        }
+
+        [Fact]
         public void InstancesAreAddedMadeDefaultDeletedAndKept()
         {
             StartServer(18103);
@@ -155,6 +171,8 @@ namespace AlveTro.Tests
             Assert.Equal("\"AlveTro LE\"", Http("GET", Url(18104, LE + "/0/FriendlyName/")));
             Http("PUT", Url(18104, LE + "/0/Connected/"), "true");
             Assert.Equal("true", Http("GET", Url(18104, LE + "/0/Connected/")));
+            // A failing setup dialog request is answered like the others, and the server stays up.
+            Assert.Contains("Key not found", ServerError("GET", Url(18104, LE + "/5/SetupDialog/")).Message);
 
             Assert.Contains("32 digits", ServerError("GET", Url(18104, "Add/not-a-guid/")).Message);
             Assert.Equal("Unknown Driver GUID received", ServerError("GET", Url(18104, "Add/" + Guid.Empty + "/")).Message);
