@@ -599,8 +599,8 @@ namespace EvvoMex.AlveTroG3
             {                
                 lock (lockObj)
                 {
-                    // Reported in instrument angle without the sky offset, unlike Position.
-                    return (float) (RotatorController.CurrentStatus.TargetPositionInInstPA / 1000.0);
+                    // Reported in sky angle, as Position is: the instrument target plus SkyPAOffset.
+                    return (float) AdjustedPACalc(RotatorController.CurrentStatus.TargetPositionInInstPA / 1000.0);
                 }
             }
         }

@@ -432,7 +432,7 @@ namespace EvvoMex.AlveTroLE
 					throw new Exception("The rotator device is no longer connected");
 				}
 				// After the explicit Connected check, an error state or unhomed device makes
-				// VerifyConnected throw, which is caught and reported as position 0.
+				// VerifyConnected throw, and that exception reaches the caller.
 				try
 				{
 					VerifyConnected();
@@ -440,7 +440,7 @@ namespace EvvoMex.AlveTroLE
 				}
 				catch
 				{
-					return 0;
+					throw;
 				}
 			}
 		}

@@ -45,7 +45,7 @@ namespace EvvoMex.Utilities
 
         public DriverVersionAttribute(string version)
         {
-            driverVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString().Substring(0, 3);
+            driverVersion = version;
         }
 
         public string GetDriverVersion()

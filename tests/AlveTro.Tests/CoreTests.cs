@@ -83,7 +83,7 @@ namespace AlveTro.Tests
             Assert.Equal("name", AttributeAccess.GetDriverName(typeof(Attributed)));
             Assert.Equal("friendly", AttributeAccess.GetFriendlyName(typeof(Attributed)));
             Assert.Equal(new Guid("6B7F36F6-162A-462C-880A-9F646C63817B"), AttributeAccess.GetDriverGuid(typeof(Attributed)));
-            Assert.Equal(typeof(AttributeAccess).Assembly.GetName().Version.ToString().Substring(0, 3), AttributeAccess.GetDriverVersion(typeof(Attributed)));
+            Assert.Equal("1", AttributeAccess.GetDriverVersion(typeof(Attributed)));
             Assert.Throws<FormatException>(() => AttributeAccess.GetDescription(typeof(Sample)));
             Assert.Throws<FormatException>(() => AttributeAccess.GetDriverGuid(typeof(Sample)));
         }

@@ -146,14 +146,14 @@ namespace AlveTro.Tests
                 Assert.Equal(10.0, double.Parse(rotator.Action("GetSkyPAOffset", "")), 2);
                 Assert.Equal(0.0, rotator.Position, 2);
 
-                // Sky 20 is instrument 10; the target is reported in instrument angle.
+                // Sky 20 is instrument 10; the target is reported in sky angle, as the position is.
                 rotator.MoveAbsolute(20);
-                Assert.Equal(10.0, rotator.TargetPosition, 2);
+                Assert.Equal(20.0, rotator.TargetPosition, 2);
                 WaitUntil(() => !rotator.IsMoving);
                 Assert.Equal(20.0, rotator.Position, 2);
 
                 rotator.Move(-30);
-                Assert.Equal(340.0, rotator.TargetPosition, 2);
+                Assert.Equal(350.0, rotator.TargetPosition, 2);
 
                 rotator.Action("ResetSkyPAOffset", "");
                 Assert.Equal("0", rotator.Action("GetSkyPAOffset", ""));

@@ -116,12 +116,13 @@ namespace AlveTro.Tests
             var rot = Driver(9603, "LE-GATE");
             rot.Connected = true;
             Assert.Contains("not homed", Assert.Throws<Exception>(() => rot.Move(10)).Message);
-            Assert.Equal(0f, rot.Position);
+            Assert.Contains("not homed", Assert.Throws<Exception>(() => rot.Position).Message);
             HomedDriver(rot);
             rot.Action("SetZeroOffset", "9000"); // out of the device's range: the device reports an error
             Assert.NotEqual("0", rot.Action("GetErrorState", ""));
             string message = rot.Action("GetErrorMessage", rot.Action("GetErrorState", ""));
             Assert.Equal(message, Assert.Throws<Exception>(() => rot.MoveAbsolute(10)).Message);
+            Assert.Equal(message, Assert.Throws<Exception>(() => rot.Position).Message);
         }
 
         [Fact]
