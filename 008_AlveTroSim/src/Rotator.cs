@@ -242,7 +242,7 @@ namespace AlveTro.Sim
             set => simulatedPyxis.Reverse = value;
         }
         public float StepSize { get => simulatedPyxis.StepSize; }
-        public float TargetPosition { get => simulatedPyxis.TargetPosition; }
+        public float TargetPosition { get => Wrap(simulatedPyxis.TargetPosition + Offset); }
 
         public ConnectionTypes ConnectionMode { get => ConnectionTypes.Simulator; }
 

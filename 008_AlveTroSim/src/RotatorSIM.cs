@@ -111,6 +111,8 @@ namespace AlveTro.Sim
 
         public void Home()
         {
+            // A newer command replaces a halt that the monitor thread has not yet carried out.
+            halt = false;
             TargetPosition = 0;
             IsHoming = true;
             // Clearing IsHomed here makes MoveAbsolute, and so Park, throw until homing completes.
@@ -126,6 +128,7 @@ namespace AlveTro.Sim
         public void MoveAbsolute(float position)
         {
             if (!IsHomed) { throw new Exception("Cannot move the rotator until it is homed!"); }
+            halt = false;
             TargetPosition = position;
             // Set immediately so IsMoving reads true right after the call, before the monitor
             // thread's next tick.

@@ -149,10 +149,11 @@ namespace ASCOM.AlveTro
 			// and launch a new one if there are not.
 			if (instances.Count < 1)
 			{
-				// With no rotators left, this asks to add one and then reloads. If the user
-				// cancels, the list is still empty and the same path runs again.
+				// With no rotators left, this asks to add one and then reloads; if the user
+				// cancels, the list is still empty and the form is left as it is.
 				AddNewDevice();
-				LoadDevices();
+				if (PyxisManager.GetRotators().Count > 0)
+					LoadDevices();
 				return;
 			}
 
@@ -168,8 +169,8 @@ namespace ASCOM.AlveTro
 			// load the instances
 			foreach (var instance in instances)
 			{
-				// A rotator that fails to build its page is skipped, so from that point on, tab
-				// positions stop matching list positions.
+				// A rotator that fails to build its page gets a page with its key alone, so that
+				// tab positions keep matching list positions.
 				try
 				{
 					var tabpage = new TabPage();
@@ -189,8 +190,11 @@ namespace ASCOM.AlveTro
 
 					tabControlInstances.TabPages.Add(tabpage);
 				}
-				catch (Exception)
-				{ }
+				catch (Exception ex)
+				{
+					EventLogger.LogMessage(ex);
+					tabControlInstances.TabPages.Add(new TabPage("(" + instance.Key.ToString() + ")"));
+				}
 			}
 		}
 

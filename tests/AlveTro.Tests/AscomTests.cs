@@ -84,13 +84,23 @@ namespace AlveTro.Tests
                 rot.Halt();
                 WaitWhileMoving(() => rot.IsMoving);
                 Assert.NotEqual(8f, rot.MechanicalPosition);
+                // A halt not yet carried out gives way to the next move.
+                rot.MoveMechanical(9);
+                rot.Halt();
+                rot.MoveMechanical(7);
+                WaitWhileMoving(() => rot.IsMoving);
+                Assert.Equal(7f, rot.MechanicalPosition, 2);
 
                 rot.Sync(100);
                 Assert.Equal(100f, rot.Position, 2);
                 rot.MoveAbsolute(102);
+                Assert.Equal(102f, rot.TargetPosition, 2);
                 WaitWhileMoving(() => rot.IsMoving);
                 Assert.Equal(102f, rot.Position, 2);
 
+                // A pending halt gives way to a Home too.
+                rot.MoveAbsolute(110);
+                rot.Halt();
                 rot.Home();
                 Assert.False(rot.IsHomed);
                 Assert.True(rot.IsHoming);

@@ -24,7 +24,7 @@ namespace Jalrobex.Interfaces
             Offset = position - MechanicalPosition;
         }
 
-        static float Wrap(float degrees)
+        protected static float Wrap(float degrees)
         {
             return ((degrees % 360f) + 360f) % 360f;
         }
