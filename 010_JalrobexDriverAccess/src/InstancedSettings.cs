@@ -58,9 +58,18 @@ namespace Jalrobex.DriverAccess
 
                 foreach (Process process in allProcesses)
                 {
-                    if (process.ProcessName == currentProcess.ProcessName)
+                    using (process)
                     {
-                        matchingProcessStartTimes.Add(process.StartTime);
+                        // A copy that cannot be read, such as another user's or one that exits
+                        // during the scan, is skipped.
+                        try
+                        {
+                            if (process.ProcessName == currentProcess.ProcessName)
+                            {
+                                matchingProcessStartTimes.Add(process.StartTime);
+                            }
+                        }
+                        catch { }
                     }
                 }
 
@@ -69,14 +78,16 @@ namespace Jalrobex.DriverAccess
                 matchingProcessStartTimes.Sort();                
 
                 ProcessName = currentProcess.ProcessName;
-                // Returns -1 if the start time is not in the list, for example when another
-                // process has exited mid-scan.
-                InstanceID = matchingProcessStartTimes.IndexOf(Process.GetProcessById(currentProcess.Id).StartTime);
+                // Returns -1 if the start time is not in the list, for example when this copy's own
+                // entry could not be read.
+                using (Process thisProcess = Process.GetProcessById(currentProcess.Id))
+                    InstanceID = matchingProcessStartTimes.IndexOf(thisProcess.StartTime);
+                currentProcess.Dispose();
             }
             catch
             {
-                // Any failure reading process information, such as access being denied, makes this
-                // instance 0.
+                // Any failure reading this process's own information makes this instance 0; the
+                // copies that cannot be read are skipped above.
                 InstanceID = 0;
             }
         }

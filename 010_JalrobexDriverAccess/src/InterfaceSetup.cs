@@ -33,8 +33,10 @@ namespace Jalrobex.DriverAccess
             // probe and ask for connection settings straight away.
             if (InstancedSettings.Settings.UseLocalHost)
             {
-                // ProcessName has no ".exe" suffix, so the name must match exactly as written.
-                Process serverProcess = Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
+                // ProcessName has no ".exe" suffix, so the name must match exactly as written. Under
+                // Mono no names are read: Mono reads each lazily and throws for a process that
+                // exits during the scan.
+                Process serverProcess = NetworkHelpers.IsMono ? null : Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
 
                 // Under Mono a managed program's process is named after the runtime, so there the
                 // probe alone decides.
@@ -212,12 +214,16 @@ namespace Jalrobex.DriverAccess
         {
             rotatorInstances = APIAccess.Access.Get<List<RotatorInstance>>(new RestRequest("/"));
 
-            // With no instances, the add dialog is shown and the list is read again. This repeats
-            // until the server reports at least one instance.
+            // With no instances, the add dialog is shown; a successful add reloads the list. When
+            // none was added, for example because the user cancelled, the form is closed instead of
+            // asking again.
             if (rotatorInstances.Count < 1)
             {
                 AddNewDevice();
-                LoadDevices();
+                if (rotatorInstances.Count > 0)
+                    LoadDevices();
+                else
+                    Close();
                 return;
             }
 

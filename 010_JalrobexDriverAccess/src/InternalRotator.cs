@@ -61,14 +61,14 @@ namespace Jalrobex.DriverAccess
         {
             try
             {
-            // An empty segment would leave "//" in the route, so "none" stands in for empty
-            // parameters. A null value is passed through as is.
-            if (actionParameters == string.Empty)
+            // An empty segment would leave "//" in the route, so "none" stands in for empty or
+            // null parameters.
+            if (string.IsNullOrEmpty(actionParameters))
                 actionParameters = "none";
 
-            // The action name and parameters are put into the path without escaping, so '/' or '?'
-            // in them changes the route.
-            return (APIAccess.Access.GetString(new RestRequest(apiString + "Action/" + actionName + "/" + actionParameters + "/")));
+            // The action name and parameters are escaped, so '?' or '#' in them stays in its own
+            // path segment.
+            return (APIAccess.Access.GetString(new RestRequest(apiString + "Action/" + Uri.EscapeDataString(actionName) + "/" + Uri.EscapeDataString(actionParameters) + "/")));
             }
             catch
             {
@@ -80,7 +80,7 @@ namespace Jalrobex.DriverAccess
             try
             {
                  // The reply text is discarded; only errors matter to a blind command.
-                 APIAccess.Access.GetString(new RestRequest(apiString + "CommandBlind/" + command + "/" + raw.ToString() + "/"));
+                 APIAccess.Access.GetString(new RestRequest(apiString + "CommandBlind/" + Uri.EscapeDataString(command) + "/" + raw.ToString() + "/"));
             }
             catch
             {
@@ -92,7 +92,7 @@ namespace Jalrobex.DriverAccess
             try
             {
                 // The raw flag is sent as "True" or "False" in the path.
-                return APIAccess.Access.Get< bool>(new RestRequest(apiString + "CommandBool/" + command + "/" + raw.ToString() + "/"));
+                return APIAccess.Access.Get< bool>(new RestRequest(apiString + "CommandBool/" + Uri.EscapeDataString(command) + "/" + raw.ToString() + "/"));
             }
             catch
             {
@@ -103,7 +103,7 @@ namespace Jalrobex.DriverAccess
         {
             try
             {
-                return (APIAccess.Access.GetString(new RestRequest(apiString + "CommandString/" + command + "/" + raw.ToString() + "/")));
+                return (APIAccess.Access.GetString(new RestRequest(apiString + "CommandString/" + Uri.EscapeDataString(command) + "/" + raw.ToString() + "/")));
             }
             catch
             {

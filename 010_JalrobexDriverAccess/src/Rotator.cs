@@ -101,9 +101,10 @@ namespace Jalrobex.DriverAccess
                 try
                 {
                     Process.GetProcesses();
-                    Process SearchProcess = Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
                     // Under Mono a managed program's process is named after the runtime, so there
-                    // the probe alone decides.
+                    // the probe alone decides, and no names are read: Mono reads each lazily and
+                    // throws for a process that exits during the scan.
+                    Process SearchProcess = NetworkHelpers.IsMono ? null : Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
                     if (SearchProcess != null || NetworkHelpers.IsMono)
                     {
                         try
@@ -132,28 +133,30 @@ namespace Jalrobex.DriverAccess
                     // Reached only when no process named EvvoMex.RotatorServer was found; the
                     // service is nudged by its current status but this call still returns false,
                     // so a caller sees success no earlier than its next check.
-                    ServiceController RotatorServer = new ServiceController("EvvoMex.RotatorServer");
-                    switch (RotatorServer.Status)
+                    using (ServiceController RotatorServer = new ServiceController("EvvoMex.RotatorServer"))
                     {
-                        case ServiceControllerStatus.Running:
-                            // A running service with no matching process is stopped here, not
-                            // restarted, so a later check finds it Stopped and starts it.
-                            RotatorServer.Stop();
-                            break;
+                        switch (RotatorServer.Status)
+                        {
+                            case ServiceControllerStatus.Running:
+                                // A running service with no matching process is stopped here, not
+                                // restarted, so a later check finds it Stopped and starts it.
+                                RotatorServer.Stop();
+                                break;
 
-                        case ServiceControllerStatus.Stopped:
-                            RotatorServer.Start();
-                            break;
+                            case ServiceControllerStatus.Stopped:
+                                RotatorServer.Start();
+                                break;
 
-                        case ServiceControllerStatus.Paused:
-                            RotatorServer.Start();
-                            break;
-                        case ServiceControllerStatus.StartPending:
-                            RotatorServer.Start();
-                            break;
+                            case ServiceControllerStatus.Paused:
+                                RotatorServer.Continue();
+                                break;
+                            case ServiceControllerStatus.StartPending:
+                                RotatorServer.Start();
+                                break;
 
-                        default:
-                            break;
+                            default:
+                                break;
+                        }
                     }
                 }
                 catch
@@ -263,9 +266,9 @@ namespace Jalrobex.DriverAccess
         /// <returns></returns>
         public string Action(string actionName, string actionParameters)
         {
-            // An empty parameter string is sent as "none" so the path keeps a nonempty segment; a
-            // null parameter is not mapped.
-            try { return APIAccess.Access.GetString(new RestRequest(apiString + "Action/" + actionName + "/" + (actionParameters == string.Empty ? "none" : actionParameters) + "/")); }
+            // An empty or null parameter string is sent as "none" so the path keeps a nonempty
+            // segment; the name and parameters are escaped so that each stays one segment.
+            try { return APIAccess.Access.GetString(new RestRequest(apiString + "Action/" + Uri.EscapeDataString(actionName) + "/" + Uri.EscapeDataString(string.IsNullOrEmpty(actionParameters) ? "none" : actionParameters) + "/")); }
             catch { throw; }
         }
 
@@ -309,9 +312,9 @@ namespace Jalrobex.DriverAccess
         /// </param>
         public void CommandBlind(string command, bool raw)
         {
-            // Command text is placed straight into the URL path, so text holding "/" or "?"
-            // changes the route.
-            try { APIAccess.Access.GetString(new RestRequest(apiString + "CommandBlind/" + command + "/" + raw.ToString() + "/")); }
+            // Command text is escaped into one path segment, so "?" or "#" in it cannot change
+            // the route.
+            try { APIAccess.Access.GetString(new RestRequest(apiString + "CommandBlind/" + Uri.EscapeDataString(command) + "/" + raw.ToString() + "/")); }
             catch { throw; }
         }
 
@@ -326,7 +329,7 @@ namespace Jalrobex.DriverAccess
         /// <returns></returns>
         public bool CommandBool(string command, bool raw)
         {
-            try { return APIAccess.Access.Get<bool>(new RestRequest(apiString + "CommandBool/" + command + "/" + raw.ToString() + "/")); }
+            try { return APIAccess.Access.Get<bool>(new RestRequest(apiString + "CommandBool/" + Uri.EscapeDataString(command) + "/" + raw.ToString() + "/")); }
             catch { throw; }
         }
 
@@ -341,7 +344,7 @@ namespace Jalrobex.DriverAccess
         /// <returns></returns>
         public string CommandString(string command, bool raw)
         {
-            try { return APIAccess.Access.GetString(new RestRequest(apiString + "CommandString/" + command + "/" + raw.ToString() + "/")); }
+            try { return APIAccess.Access.GetString(new RestRequest(apiString + "CommandString/" + Uri.EscapeDataString(command) + "/" + raw.ToString() + "/")); }
             catch { throw; }
         }
 

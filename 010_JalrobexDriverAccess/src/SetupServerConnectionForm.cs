@@ -50,8 +50,10 @@ namespace Jalrobex.DriverAccess
             {
                 System.Diagnostics.Process.GetProcesses();
 
-                // The service is started only when no process with this name is running.
-                var ServerProcess = System.Diagnostics.Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
+                // The service is started only when no process with this name is running. Under
+                // Mono no names are read: Mono reads each lazily and throws for a process that
+                // exits during the scan.
+                var ServerProcess = NetworkHelpers.IsMono ? null : System.Diagnostics.Process.GetProcesses().FirstOrDefault(p => p.ProcessName == "EvvoMex.RotatorServer");
 
                 // Under Mono a managed program's process is named after the runtime, so there the
                 // service is not looked for.
@@ -59,22 +61,27 @@ namespace Jalrobex.DriverAccess
                 {
                     try
                     {
-                        ServiceController Service = new ServiceController("EvvoMex.RotatorServer");
-
-                        // Running and stopping states fall through with no action. Any exception,
-                        // such as a missing service or no rights to start it, shows the guidance
-                        // and skips the probe.
-                        switch (Service.Status)
+                        using (ServiceController Service = new ServiceController("EvvoMex.RotatorServer"))
                         {
-                            case ServiceControllerStatus.Stopped:
-                                Service.Start();
-                                break;
-                            case ServiceControllerStatus.Paused:
-                                Service.Start();
-                                break;
-                            case ServiceControllerStatus.StartPending:
-                                Service.Start();
-                                break;
+                            // Running and stopping states fall through with no action. A stopped,
+                            // paused or starting service is waited for until it runs, for at most
+                            // ten seconds, so the probe below finds it serving. Any exception, such
+                            // as a missing service, no rights to start it or a service that does not
+                            // come up in time, shows the guidance and skips the probe.
+                            switch (Service.Status)
+                            {
+                                case ServiceControllerStatus.Stopped:
+                                    Service.Start();
+                                    Service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(10));
+                                    break;
+                                case ServiceControllerStatus.Paused:
+                                    Service.Continue();
+                                    Service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(10));
+                                    break;
+                                case ServiceControllerStatus.StartPending:
+                                    Service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(10));
+                                    break;
+                            }
                         }
                     }
                     catch

@@ -119,7 +119,13 @@ namespace Jalrobex.NetworkHelpers
 
         private const string DiscoveryMessage = "Discovery: Who is out there?";
 
-        public static List<IPAddress> DetectedIPs { get; private set; } = new List<IPAddress>();
+        private static readonly List<IPAddress> detectedIPs = new List<IPAddress>();
+
+        /// <summary>
+        /// A copy of the addresses found so far, taken under the lock that the receive callback
+        /// also takes, so replies arriving later do not change a list the caller holds.
+        /// </summary>
+        public static List<IPAddress> DetectedIPs { get { lock (detectedIPs) return new List<IPAddress>(detectedIPs); } }
 
         public static void Search(string HostName)
         {
@@ -127,7 +133,7 @@ namespace Jalrobex.NetworkHelpers
             {
                 hostName = HostName;
                 // Cleared before sending, so the list gathers replies received after this call.
-                DetectedIPs.Clear();
+                lock (detectedIPs) detectedIPs.Clear();
                 SendDiscoveryMessage();
             }
             catch (Exception ex)
@@ -140,15 +146,23 @@ namespace Jalrobex.NetworkHelpers
         private static void AddDiscoveryEntry(IPAddress address)
         {
             // Runs on the receive callback; a device that replies twice is listed twice.
-            DetectedIPs.Add(address);
+            lock (detectedIPs) detectedIPs.Add(address);
         }
 
         private static void ReceiveCallback(IAsyncResult ar)
         {
             UdpState s = (UdpState)ar.AsyncState;
+            byte[] receiveBytes;
             // EndReceive stores the sender in this copy's EP, leaving GlobalUDP.EP as the
             // broadcast target.
-            var receiveBytes = s.UDPClient.EndReceive(ar, ref s.EP);
+            try { receiveBytes = s.UDPClient.EndReceive(ar, ref s.EP); }
+            catch (SocketException)
+            {
+                // A receive error, such as a reset reported for an earlier send, drops only this
+                // datagram; receiving goes on.
+                s.UDPClient.BeginReceive(new System.AsyncCallback(ReceiveCallback), s);
+                return;
+            }
             var received = Encoding.ASCII.GetString(receiveBytes);
             // Re-armed before the reply is checked, so the next datagram is not missed.
             s.UDPClient.BeginReceive(new System.AsyncCallback(ReceiveCallback), s);

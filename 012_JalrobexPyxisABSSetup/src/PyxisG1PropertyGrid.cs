@@ -65,7 +65,7 @@ namespace Jalrobex.PyxisABS.Setup
             {
                 try
                 {
-                    myPyxis.ParkPosition = value % 360.0f;
+                    myPyxis.ParkPosition = (value % 360.0f + 360.0f) % 360.0f;
                 }
                 catch (Exception ex)
                 {

@@ -73,6 +73,7 @@ namespace Jalrobex.PyxisABS.Setup
             catch (Exception error)
             {
                 MessageBox.Show("An error occurred and the connection to the rotator was lost. The details follow: " + Environment.NewLine + Environment.NewLine + error.Message);
+                this.UpdateStateDisconnected();
             }
         }
 

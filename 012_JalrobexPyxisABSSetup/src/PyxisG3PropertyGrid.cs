@@ -216,9 +216,9 @@ namespace Jalrobex.PyxisABS.Setup
             {
                 try
                 {
-                    // C# % keeps the sign of the left operand: 450 stores 90, 360 stores 0, and
-                    // -90 stays -90.
-                    myPyxis.ParkPosition = value % 360.0f;
+                    // C# % keeps the sign of the left operand, so 360 is added before the second
+                    // %: 450 stores 90, 360 stores 0, and -90 stores 270.
+                    myPyxis.ParkPosition = (value % 360.0f + 360.0f) % 360.0f;
                 }
                 catch (Exception ex)
                 {

@@ -173,6 +173,7 @@ namespace Jalrobex.PyxisABS.Setup
             catch (Exception ex)
             {
                 MessageBox.Show("An error occurred and the connection to the rotator was lost. The details follow: " + Environment.NewLine + Environment.NewLine + ex.Message);
+                UpdateStateDisconnected();
             }
         }
 
@@ -192,7 +193,8 @@ namespace Jalrobex.PyxisABS.Setup
         {
             try
             {
-                // Any exception, or neither button checked, yields an empty string.
+                // Neither button checked yields an empty string; an exception goes to the caller,
+                // which shows it.
                 if (SerialRB.Checked)     //Serial
                 {
                     return ComPortNameCB.Text;
@@ -212,7 +214,7 @@ namespace Jalrobex.PyxisABS.Setup
             }
             catch
             {
-                return String.Empty;
+                throw;
             }
         }
 
@@ -267,16 +269,20 @@ namespace Jalrobex.PyxisABS.Setup
 
                 // enumerate the known devices
 
-                IPAddress[] hostDiscovery = Dns.GetHostAddresses(DEVICE_NAME);
-                // If the name does not resolve, GetHostAddresses above throws before discovery
-                // runs, and the outer catch leaves the list empty with "None Found".
+                // A name that does not resolve leaves only the devices that answer the discovery
+                // broadcast below.
+                IPAddress[] hostDiscovery = new IPAddress[0];
+                try { hostDiscovery = Dns.GetHostAddresses(DEVICE_NAME); }
+                catch (System.Net.Sockets.SocketException) { }
                 List<IPAddress> result = new List<IPAddress>();
 
                 try
                 {
                     // Discovery failures are swallowed, and result then holds only the DNS
-                    // addresses added below.
+                    // addresses added below. The replies come in while this waits 1.5 s, blocking
+                    // the UI thread, so the list is read after the wait.
                     MicrochipUDPDiscovery.Search(DEVICE_NAME);
+                    Thread.Sleep(1500);
                     result = MicrochipUDPDiscovery.DetectedIPs;
                 }
                 catch
@@ -284,9 +290,6 @@ namespace Jalrobex.PyxisABS.Setup
                 
                 }
                
-                // Blocks the UI thread for 1.5 s on every refresh, after both lookups have already
-                // returned.
-                Thread.Sleep(1500);
                 // add the resolved host addresses if they are not in the list
 
                 foreach (IPAddress ip in hostDiscovery)

@@ -76,6 +76,38 @@ namespace AlveTro.Tests
         }
 
         [Fact]
+        public void C2_CancellingTheFirstAddIsNotAskedAgain()
+        {
+            using (var host = new ServerTests())
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                host.StartServer(18227);
+                ClientTests.PointClientAt(18227, new RotatorInstance(), localHost: true);
+                int shown = 0;
+                Form seen = null;
+                // Cancels each add dialog; asked a second time, it adds an instance first so that the asking ends.
+                timer.Tick += (s, e) =>
+                {
+                    var add = Application.OpenForms.OfType<AddNewInterface>().FirstOrDefault();
+                    if (add == null || add == seen) return;
+                    seen = add;
+                    if (++shown > 1) ServerTests.Http("GET", ServerTests.Url(18227, "Add/" + ServerTests.LE + "/"));
+                    add.Close();
+                };
+                try
+                {
+                    using (var setup = new InterfaceSetup())
+                    {
+                        timer.Start();
+                        Call(setup, "InterfaceSetup_Load", null, EventArgs.Empty);
+                        Assert.Equal(1, shown);
+                    }
+                }
+                finally { ClientTests.ForgetClientSettings(); }
+            }
+        }
+
+        [Fact]
         public void C3_G3ControlChoosesSerialOrEthernetAndConnectsToTheHub()
         {
             string file = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\" + G3 + @"\Instance-98.xml";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -107,6 +108,59 @@ namespace AlveTro.Tests
         }
 
         [Fact]
+        public void ActionAndCommandTextTravelsEscapedInItsOwnPathSegment()
+        {
+            // Nothing answers when the client is built, so its route prefix stays empty; a listener then takes the requests as sent.
+            PointClientAt(18224, LE);
+            var rotator = new Jalrobex.DriverAccess.Rotator(false);
+            var sent = new List<string>();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:18224/");
+                listener.Start();
+                foreach (Action call in new Action[] { () => rotator.Action("Set Name", "a/b?c#d"), () => rotator.Action("GetName", null), () => rotator.CommandBlind(":GP?#", true) })
+                {
+                    var calling = System.Threading.Tasks.Task.Run(call);
+                    var context = listener.GetContext();
+                    sent.Add(context.Request.RawUrl);
+                    using (var body = new StreamWriter(context.Response.OutputStream)) body.Write("\"\"");
+                    calling.Wait();
+                }
+            }
+            const string api = "/EvvoMex/Pyxis/V1/api/Rotator/";
+            Assert.Equal(new[] { api + "Action/Set%20Name/a%2Fb%3Fc%23d/", api + "Action/GetName/none/", api + "CommandBlind/%3AGP%3F%23/True/" }, sent);
+        }
+
+        [Fact]
+        public void ClientFindsItsInstanceWhileOtherProcessesComeAndGo()
+        {
+            host.StartServer(18220);
+            ServerTests.Http("GET", ServerTests.Url(18220, "Add/" + ServerTests.LE + "/"));
+            PointClientAt(18220, LE, localHost: true);
+            object name = Instanced.GetProperty("ProcessName", Hidden).GetValue(null), id = Instanced.GetProperty("InstanceID", Hidden).GetValue(null);
+            bool done = false;
+            var churn = new Thread(() => { while (!Volatile.Read(ref done)) using (var p = Process.Start(new ProcessStartInfo("true") { UseShellExecute = false })) p.WaitForExit(); });
+            churn.Start();
+            try
+            {
+                for (int i = 0; i < 10; i++)
+                {
+                    Instanced.GetProperty("ProcessName", Hidden).SetValue(null, null);
+                    Instanced.GetMethod("LoadCurrentProcessInformation", Hidden).Invoke(null, null);
+                    Assert.Equal(Process.GetCurrentProcess().ProcessName, Instanced.GetProperty("ProcessName", Hidden).GetValue(null));
+                    Assert.Equal(0, new Jalrobex.DriverAccess.Rotator(false).DriverInstanceID);
+                }
+            }
+            finally
+            {
+                done = true;
+                churn.Join();
+                Instanced.GetProperty("ProcessName", Hidden).SetValue(null, name);
+                Instanced.GetProperty("InstanceID", Hidden).SetValue(null, id);
+            }
+        }
+
+        [Fact]
         public void WithTheServerDownCallsFail()
         {
             PointClientAt(18222, LE);
@@ -158,6 +212,8 @@ namespace AlveTro.Tests
             // Search would broadcast, so the host name is set as Search sets it and replies come over loopback.
             Assert.NotNull(MicrochipUDPDiscovery.DetectedIPs);
             typeof(MicrochipUDPDiscovery).GetField("hostName", Hidden).SetValue(null, "PYXIS");
+            // A list the caller holds stays as it was when the replies come in.
+            var held = MicrochipUDPDiscovery.DetectedIPs;
             using (var device = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 foreach (string reply in new[] { "Discovery: Who is out there?", "OTHERHOST\r\n00-04-A3-00-00-01", "PYXIS-G3\r\n00-04-A3-00-00-02" })
@@ -169,6 +225,7 @@ namespace AlveTro.Tests
                     Thread.Sleep(50);
                 Thread.Sleep(200);
                 Assert.Equal(new[] { IPAddress.Loopback }, MicrochipUDPDiscovery.DetectedIPs);
+                Assert.Empty(held);
             }
         }
     }
