@@ -113,14 +113,15 @@ namespace Microsoft.Owin.Hosting
             HttpListenerResponse res = context.Response;
             try
             {
-                // The application sees the request with the URL's path base removed.
-                string path = req.Url.AbsolutePath;
+                // The application sees the request as sent, still escaped, with the URL's path base
+                // removed.
+                string path = req.RawUrl;
                 if (path.StartsWith(pathBase, StringComparison.OrdinalIgnoreCase))
                     path = path.Substring(pathBase.Length);
                 if (!path.StartsWith("/"))
                     path = "/" + path;
 
-                var request = new HttpRequestMessage(new HttpMethod(req.HttpMethod), req.Url.GetLeftPart(UriPartial.Authority) + path + req.Url.Query);
+                var request = new HttpRequestMessage(new HttpMethod(req.HttpMethod), req.Url.GetLeftPart(UriPartial.Authority) + path);
                 request.Content = new StreamContent(req.InputStream);
                 foreach (string name in req.Headers.AllKeys)
                 {
