@@ -161,6 +161,7 @@ namespace AlveTro.Commander
 			{
 				EventLogger.LogMessage("Firmware upgrade error: " + ex.ToString() + " " + ex.Message, TraceLevel.Error);
 				MessageBox.Show("Firmware Version Check Error: " + ex.Message);
+				return;
 			}
 			finally
 			{
@@ -180,9 +181,12 @@ namespace AlveTro.Commander
 					var request = WebRequest.Create(this.hexFileSourcePath);
 					request.Method = "HEAD";
 					request.Credentials = CredentialCache.DefaultCredentials;
-					if (((HttpWebResponse)request.GetResponse()).StatusCode != HttpStatusCode.OK)
+					using (var response = (HttpWebResponse)request.GetResponse())
 					{
-						throw new ApplicationException();
+						if (response.StatusCode != HttpStatusCode.OK)
+						{
+							throw new ApplicationException();
+						}
 					}
 				}
 				catch (Exception ex2)
@@ -218,7 +222,14 @@ namespace AlveTro.Commander
 
 		void webClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-
+			((WebClient)sender).Dispose();
+			if (e.Error != null)
+			{
+				this.fileIsDownloading = false;
+				this.DownloadingLBL.Text = "Download Failed!";
+				MessageBox.Show("Firmware Auto-Download Error: " + e.Error.Message);
+				return;
+			}
 			this.HexFilePathTB.Text = "(temporary location)/" + this.hexFileName;
 			this.HexFilePathTB.Font = new Font(this.Font, FontStyle.Italic);
 			this.fileIsDownloading = false;
@@ -232,7 +243,6 @@ namespace AlveTro.Commander
 
 		private void UploadNowBtn_Click(object sender, EventArgs e)
 		{
-			this.uploadInProgress = true;
 			bool noError = false;
 			if (this.HexFilePathTB.Text.Length == 0)
 			{
@@ -240,6 +250,7 @@ namespace AlveTro.Commander
 			}
 			else
 			{
+				this.uploadInProgress = true;
 				try
 				{
 					Cursor = Cursors.WaitCursor;
@@ -471,7 +482,7 @@ namespace AlveTro.Commander
 			{
 				dir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 			}
-			OpenFileDialog openFileDialog = new OpenFileDialog();
+			using OpenFileDialog openFileDialog = new OpenFileDialog();
 			openFileDialog.Title = "Select a Hex File for Upload";
 			openFileDialog.Filter = "Hex File|*.hex";
 			openFileDialog.DefaultExt = ".hex";
@@ -536,6 +547,7 @@ namespace AlveTro.Commander
 		{
 			if (MessageBox.Show("This will reset your device back to the factory defaults. Are you sure you wish to continue?", "Factory Reset", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
 			{
+				bool noError = false;
 				try
 				{
 					this.UseWaitCursor = true;
@@ -605,13 +617,21 @@ namespace AlveTro.Commander
 						port.Close();
 					}
 					
+					noError = true;
 					return;
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show("An error occurred during factory reset. " + ex.Message, "Error");
 				}
 				finally
 				{
 					this.UseWaitCursor = false;
-					MessageBox.Show("Reset complete.");
-					this.Close();
+					if (noError)
+					{
+						MessageBox.Show("Reset complete.");
+						this.Close();
+					}
 				}
 			}
 		}

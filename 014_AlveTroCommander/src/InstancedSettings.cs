@@ -59,9 +59,9 @@ namespace AlveTro.Commander
         /// </summary>
         private static void LoadCurrentProcessInformation()
         {
-            // StartTime can throw for processes this user may not inspect. Any exception leaves
-            // InstanceID at 0 and ProcessName unset, so ProcessNameHash would then fail on a null
-            // name.
+            // StartTime can throw for processes this user may not inspect; such a process is
+            // skipped. Any other exception leaves InstanceID at 0 and ProcessName unset, so
+            // ProcessNameHash would then fail on a null name.
             try
             {
                 Process currentProcess = Process.GetCurrentProcess();
@@ -73,7 +73,11 @@ namespace AlveTro.Commander
                     // Matches on the process name only, so every running copy of the same
                     // executable counts toward the instance order.
                     if (proc.ProcessName == currentProcess.ProcessName)
-                        processStartTimes.Add(proc.StartTime);
+                    {
+                        try { processStartTimes.Add(proc.StartTime); }
+                        catch (Exception) { }
+                    }
+                    proc.Dispose();
                 }
                 processStartTimes.Sort();
 

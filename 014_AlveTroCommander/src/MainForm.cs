@@ -297,7 +297,7 @@ namespace AlveTro.Commander
 
         private void exitToolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            this.Dispose();
+            this.Close();
         }
         #endregion
 
@@ -343,6 +343,7 @@ namespace AlveTro.Commander
 
 
                 alwaysOnTopToolStripMenuItem.Checked = AlveTro.Commander.Properties.Settings.Default.AlwaysOnTop;
+                this.TopMost = alwaysOnTopToolStripMenuItem.Checked;
                 EventLogger.LogMessage("Creating Pyxis Rotator Driver", TraceLevel.Info);
             }
             catch (Exception e1)
@@ -459,8 +460,9 @@ namespace AlveTro.Commander
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogAndDisplayException("Update Checker Failure", ex);
             }
         }
 
@@ -510,7 +512,7 @@ namespace AlveTro.Commander
         /// Runs on a thread-pool thread from the timer. Every control access goes through Invoke to
         /// reach the UI thread.
         /// </summary>
-        async void statusUpdateTimer_Tick(object sender, EventArgs e)
+        void statusUpdateTimer_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -563,7 +565,7 @@ namespace AlveTro.Commander
                     {
                         // Clearing the flag runs on a pool thread. Any error from it is ignored so
                         // the report below still appears.
-                        await Task.Run(() => rotatorControl.rotConnected = false);
+                        Task.Run(() => rotatorControl.rotConnected = false).Wait();
                     }
                     catch
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -10,6 +11,7 @@ using AlveTro.Commander;
 using ASCOM.AlveTro;
 using Jalrobex.Controls;
 using Jalrobex.Interfaces;
+using Jalrobex.UI;
 using Jalrobex.UpdateChecker;
 using Jalrobex.Windows;
 using Xunit;
@@ -31,6 +33,40 @@ namespace AlveTro.Tests
             Assert.True(condition());
         }
 
+        /// <summary>
+        /// Answers the message boxes and error boxes that open on any thread (Yes where offered, else the
+        /// first button) and keeps their messages.
+        /// </summary>
+        sealed class Dialogs : IDisposable
+        {
+            public readonly List<string> Texts = new List<string>();
+            readonly HashSet<Form> answered = new HashSet<Form>();
+            readonly System.Threading.Timer timer;
+
+            public Dialogs() { timer = new System.Threading.Timer(_ => Tick(), null, 50, 50); }
+
+            public static List<Form> Open()
+            {
+                try { return Application.OpenForms.Cast<Form>().Where(f => f is CustomErrorBox || f.GetType().Name == "MessageBoxForm").ToList(); }
+                catch (InvalidOperationException) { return new List<Form>(); }
+            }
+
+            void Tick()
+            {
+                lock (answered)
+                    foreach (var form in Open().Where(f => f.IsHandleCreated && answered.Add(f)))
+                    {
+                        var box = form as CustomErrorBox;
+                        lock (Texts) Texts.Add(box != null ? box.Controls.OfType<Label>().First().Text : (string)form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+                        var buttons = form.Controls.OfType<Button>().ToList();
+                        var button = buttons.FirstOrDefault(b => b.Text.Replace("&", "") == "Yes") ?? buttons.First();
+                        form.BeginInvoke(new Action(button.PerformClick));
+                    }
+            }
+
+            public void Dispose() => timer.Dispose();
+        }
+
         /// <summary>Serves one version document per product on 127.0.0.1 until disposed.</summary>
         sealed class VersionServer : IDisposable
         {
@@ -50,7 +86,8 @@ namespace AlveTro.Tests
                             var context = listener.GetContext();
                             var product = context.Request.Url.AbsolutePath.Trim('/').Replace(".xml", "");
                             string version;
-                            context.Response.StatusCode = versions.TryGetValue(product, out version) ? 200 : 404;
+                            // A HEAD request finds any file; a download (GET) finds only the version documents.
+                            context.Response.StatusCode = versions.TryGetValue(product, out version) || context.Request.HttpMethod == "HEAD" ? 200 : 404;
                             var body = Encoding.UTF8.GetBytes(version == null ? "" :
                                 "<VersionInfo><Version>" + version + "</Version><URL>" + Address + product + ".bin</URL></VersionInfo>");
                             context.Response.OutputStream.Write(body, 0, body.Length);
@@ -104,6 +141,26 @@ namespace AlveTro.Tests
                     Assert.False(control.myRot.Connected);
                     control.updateStatusRot();
                     Assert.False(control.rotConnected);
+
+                    // A rotator that cannot be reached: a status tick reports the failure before it arms the timer for
+                    // the next one, so ticks never overlap. The tick is run here as the timer runs it, with the timer
+                    // itself stopped.
+                    var statusTimer = typeof(MainForm).GetField("statusUpdateTimer", BindingFlags.Instance | BindingFlags.NonPublic);
+                    var timer = (System.Threading.Timer)statusTimer.GetValue(form);
+                    statusTimer.SetValue(form, new System.Threading.Timer(_ => { }));
+                    timer.Dispose();
+                    Assert.NotEqual(IntPtr.Zero, form.Handle);
+                    var driver = control.myRot;
+                    var unreachable = new Gen1 { Failure = new InvalidOperationException("The rotator does not answer") };
+                    control.myRot = unreachable;
+                    using (var dialogs = new Dialogs())
+                    {
+                        typeof(MainForm).GetMethod("Callback", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null });
+                        Assert.Equal(new[] { "Status Updater Error: The rotator does not answer" }, dialogs.Texts);
+                        unreachable.Failure = null;
+                        WaitFor(() => Dialogs.Open().Count == 0);
+                    }
+                    control.myRot = driver;
                 }
             }
             finally
@@ -146,15 +203,17 @@ namespace AlveTro.Tests
             Assert.False(result.NewVersionAvailable);
         }
 
-        /// <summary>A Gen1 device that reports its firmware version.</summary>
+        /// <summary>A Gen1 device that reports its firmware version and its serial port; with Failure set it cannot be reached.</summary>
         class Gen1 : IPyxis
         {
-            public bool Connected { get; set; }
+            public Exception Failure;
+            bool connected;
+            public bool Connected { get => Failure == null ? connected : throw Failure; set => connected = value; }
             public PyxisModels Model => PyxisModels.Gen1_Rotator;
             public string Action(string actionName, string actionParameters) =>
-                actionName == "GetFirmwareVersion" ? "3.1.0" : throw new NotSupportedException(actionName);
+                actionName == "GetFirmwareVersion" ? "3.1.0" : actionName == "GetCOMPortName" ? "COM9" : actionName == "ForceHubDisconnect" ? "" : throw new NotSupportedException(actionName);
             public string Description => null; public string DriverInfo => null; public string DriverVersion => null; public string Name => "Gen1";
-            public IList<string> SupportedActions => new List<string> { "GetFirmwareVersion" };
+            public IList<string> SupportedActions => new List<string> { "GetFirmwareVersion", "GetCOMPortName", "ForceHubDisconnect" };
             public void CommandBlind(string command, bool raw) { } public bool CommandBool(string command, bool raw) => false;
             public string CommandString(string command, bool raw) => null; public void SetupDialog() { }
             public bool CanReverse => false; public bool IsHomed => true; public bool IsHoming => false; public bool IsMoving => false;
@@ -175,6 +234,41 @@ namespace AlveTro.Tests
                 Handler(assistant, "Firmware_Upgrade_Assistant_Load");
                 Assert.Equal("3.1.0.0", Field<Label>(assistant, "CurrentFirmLBL").Text);
                 Assert.Equal("3.2.1.0", Field<Label>(assistant, "NewFirmLBL").Text);
+            }
+        }
+
+        [Fact]
+        public void M3_FailedDownloadEmptyUploadAndFailedResetAreReported()
+        {
+            using (new VersionServer(new Dictionary<string, string> { { "PyxisFirmware", "3.2.1.0" } }))
+            using (var assistant = new Firmware_Upgrade_Assistant(new Gen1()))
+            using (var dialogs = new Dialogs())
+            {
+                Field<NewVersionChecker>(assistant, "NVC").UpdateServer = VersionServer.Address;
+                try
+                {
+                    // The server finds the hex file but its download fails: no upload of a missing file is offered.
+                    Handler(assistant, "AutoDownloadBtn_Click");
+                    WaitFor(() => Field<Label>(assistant, "DownloadingLBL").Text != "Downloading...");
+                    Assert.Equal("Download Failed!", Field<Label>(assistant, "DownloadingLBL").Text);
+                    Assert.False(Field<Button>(assistant, "UploadNowBtn").Enabled);
+                    Assert.True(Field<Button>(assistant, "AutoDownloadBtn").Enabled);
+                }
+                finally
+                {
+                    File.Delete(Field<string>(assistant, "hexFileDestPath"));
+                }
+
+                // Upload without a file only says so; the assistant may still be closed.
+                Handler(assistant, "UploadNowBtn_Click");
+                Assert.False(Field<bool>(assistant, "uploadInProgress"));
+
+                // The device's serial port cannot be opened: the reset is reported as failed and the assistant stays open.
+                Handler(assistant, "FactoryReset_Click");
+                WaitFor(() => Dialogs.Open().Count == 0);
+                Assert.DoesNotContain("Reset complete.", dialogs.Texts);
+                Assert.StartsWith("An error occurred during factory reset.", dialogs.Texts.Last());
+                Assert.False(assistant.IsDisposed);
             }
         }
     }
