@@ -59,9 +59,9 @@ namespace AlveTro.Commander
         /// </summary>
         private static void LoadCurrentProcessInformation()
         {
-            // StartTime can throw for processes this user may not inspect; such a process is
-            // skipped. Any other exception leaves InstanceID at 0 and ProcessName unset, so
-            // ProcessNameHash would then fail on a null name.
+            // A process this user may not inspect, or one that exits during the scan, is skipped.
+            // Any failure reading this process's own information leaves InstanceID at 0 and
+            // ProcessName unset, so ProcessNameHash would then fail on a null name.
             try
             {
                 Process currentProcess = Process.GetCurrentProcess();
@@ -72,12 +72,15 @@ namespace AlveTro.Commander
                 {
                     // Matches on the process name only, so every running copy of the same
                     // executable counts toward the instance order.
-                    if (proc.ProcessName == currentProcess.ProcessName)
+                    using (proc)
                     {
-                        try { processStartTimes.Add(proc.StartTime); }
+                        try
+                        {
+                            if (proc.ProcessName == currentProcess.ProcessName)
+                                processStartTimes.Add(proc.StartTime);
+                        }
                         catch (Exception) { }
                     }
-                    proc.Dispose();
                 }
                 processStartTimes.Sort();
 
@@ -85,7 +88,9 @@ namespace AlveTro.Commander
                 // Ranks this process by its start time among same-named processes, so the first
                 // copy started gets 0, the next 1, and so on. Two copies with identical start
                 // times share one index. IndexOf returns -1 if the time is not in the list.
-                InstanceID = processStartTimes.IndexOf(Process.GetProcessById(currentProcess.Id).StartTime);
+                using (Process thisProcess = Process.GetProcessById(currentProcess.Id))
+                    InstanceID = processStartTimes.IndexOf(thisProcess.StartTime);
+                currentProcess.Dispose();
             }
             catch (Exception) { InstanceID = 0; }
         }

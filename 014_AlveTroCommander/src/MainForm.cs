@@ -319,6 +319,9 @@ namespace AlveTro.Commander
             // Runs outside the try so that settings are saved even if disconnecting or disposing
             // the driver throws.
             Properties.Settings.Default.Save();
+            // The tray icon is released while the message loop still runs; left to its finalizer,
+            // it fails after the loop has ended and ends the process with an error.
+            PyxisAlerts.Dispose();
         }
 
         private void Form1_Load(object sender, EventArgs e)
