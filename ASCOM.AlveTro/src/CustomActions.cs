@@ -20,12 +20,12 @@ namespace ASCOM.AlveTro
         // /codebase is required to set some attribute which isn't recommended
         // in any regular installation in GAC
         // but is actually what we are doing, to get around the reference hint copying problem.
-        private string base32 = root + @"\Microsoft.NET\Framework\v4.0.30319\regasm.exe";
+        private string regasm32 = root + @"\Microsoft.NET\Framework\v4.0.30319\regasm.exe";
         /// <summary>
         /// root is static, so it is set before these instance fields even though it is declared
         /// below them.
         /// </summary>
-        private string base64 = root + @"\Microsoft.NET\Framework64\v4.0.30319\regasm.exe";
+        private string regasm64 = root + @"\Microsoft.NET\Framework64\v4.0.30319\regasm.exe";
         /// <summary>
         /// The trailing space separates the switch from the quoted path appended after it.
         /// </summary>
@@ -57,12 +57,12 @@ namespace ASCOM.AlveTro
             if (Environment.Is64BitOperatingSystem)
             {
                 //Deal with the 64 bit environment
-                Process.Start(this.base32, this.install + this.target);
-                Process.Start(this.base64, this.install + this.target);
+                Process.Start(this.regasm32, this.install + this.target);
+                Process.Start(this.regasm64, this.install + this.target);
             }
             else
             {
-                Process.Start(this.base32, this.install + this.target);
+                Process.Start(this.regasm32, this.install + this.target);
             }
             return;
         }
@@ -76,15 +76,15 @@ namespace ASCOM.AlveTro
         {
             if (Environment.Is64BitOperatingSystem)
             {
-                Process.Start(this.base64, this.uninstall + this.target);
-                Process.Start(this.base32, this.uninstall + this.target);
+                Process.Start(this.regasm64, this.uninstall + this.target);
+                Process.Start(this.regasm32, this.uninstall + this.target);
                 // Process.Start returns without waiting for regasm to exit, so this four-second
                 // pause is the only wait before the base uninstall runs.
                 Thread.Sleep(4000);
             }
             else
             {
-                Process.Start(this.base32, this.uninstall + this.target);
+                Process.Start(this.regasm32, this.uninstall + this.target);
                 Thread.Sleep(4000);
             }
             base.Uninstall(savedState);
