@@ -21,7 +21,7 @@ namespace Pyxis.DeviceManager
     /// </summary>
     public static class PyxisManager
     {
-        static string dataPath = (Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\").ToString();
+        static string dataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\";
         internal static string instanceDataFileName = "ASCOMInstanceData.xml";
 
         static readonly object sync = new object();
