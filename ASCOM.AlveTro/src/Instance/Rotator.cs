@@ -185,7 +185,7 @@ namespace ASCOM.AlveTro.Instance
                 AssertConnected();
                 // Adding 36000 keeps negative inputs positive before the modulo, so -90 becomes
                 // 35910 % 360 = 270; inputs below -36000 still come out negative.
-                position = (position + 360_00f) % 360f;
+                position = (position + 36000f) % 360f;
                 myRotator.MoveAbsolute(position);
             }
             catch
@@ -205,7 +205,7 @@ namespace ASCOM.AlveTro.Instance
         {
             // Same wrap as MoveAbsolute: -45 becomes 35955 % 360 = 315, giving a value in [0, 360)
             // for inputs above -36000.
-            Position = (Position + 360_00f) % 360.0f;
+            Position = (Position + 36000f) % 360.0f;
             myRotator.MoveMechanical(Position);
         }
 
