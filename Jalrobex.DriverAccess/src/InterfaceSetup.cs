@@ -126,10 +126,10 @@ namespace Jalrobex.DriverAccess
             toolStripStatusLabel2.Text = "    Current Default: " + (driverdetails.FirstOrDefault(dd => dd.DriverGUID == defaultInstance.DriverGUID)?.FriendlyName ?? "None")
                           + " (" + defaultInstance.InstanceID + ")";
 
-            SetColor();
+            SelectCurrentInstanceTab();
         }
 
-        private void SetColor()
+        private void SelectCurrentInstanceTab()
         {
             // Selects the tab whose control matches this process's instance. If none matches, the
             // selection stays as it was.
