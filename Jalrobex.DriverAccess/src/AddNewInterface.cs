@@ -48,7 +48,7 @@ namespace Jalrobex.DriverAccess
         {
             if (comboBoxDeviceType.SelectedItem != null)
             {
-                var driver = driverDetails.FirstOrDefault(cus => cus.FriendlyName == comboBoxDeviceType.SelectedItem.ToString());
+                var driver = driverDetails.FirstOrDefault(dd => dd.FriendlyName == comboBoxDeviceType.SelectedItem.ToString());
                 if (driver != null)
                 {
                     NewInstance = new RotatorInstance(driver.DriverGUID, -1);
@@ -76,7 +76,7 @@ namespace Jalrobex.DriverAccess
         {
             try
             {
-                var item = driverDetails.FirstOrDefault(cus => cus.FriendlyName == comboBoxDeviceType.SelectedItem.ToString());
+                var item = driverDetails.FirstOrDefault(dd => dd.FriendlyName == comboBoxDeviceType.SelectedItem.ToString());
                 if (item != null)
                 {
                     labelDesc.Text = item.Description;
