@@ -93,9 +93,7 @@ namespace Jalrobex.DriverAccess
                 }
             }
 
-            bool result = NetworkHelpers.RemoteFileExists(ServerIPAddress);
-
-            if (result)
+            if (NetworkHelpers.RemoteFileExists(ServerIPAddress))
                 MessageBox.Show(@"Connection Successful!");
             else
                 MessageBox.Show(@"Connection Failed!");
@@ -111,8 +109,7 @@ namespace Jalrobex.DriverAccess
 
             // OK always probes the server before saving. A failed probe leaves Connected false
             // even if the user chooses to save anyway.
-            bool result = NetworkHelpers.RemoteFileExists(ServerIPAddress);
-            if (!result)
+            if (!NetworkHelpers.RemoteFileExists(ServerIPAddress))
             {
                 Connected = false;
 
