@@ -197,13 +197,6 @@ namespace Jalrobex.DriverAccess
         {
             try
             {
-                RotatorInstance newID;
-                try
-                {
-                    newID = InstancedSettings.Settings.MyRotatorInstance;
-                }
-                catch { }
-
                 // An empty request path asks the API root for the list of instances; a null list
                 // here throws out of this method.
                 List<RotatorInstance> instanceList = APIAccess.Access.Get<List<RotatorInstance>>(new RestRequest(""));
