@@ -27,7 +27,7 @@ namespace AlveTro.Commander
     public partial class MainForm : Form
     {
         public delegate void MyEventHandler(object source, EventArgs e);
-        public event MyEventHandler OnMaximum;
+        public event MyEventHandler StatusUpdateTick;
 
         private bool showNewVersion;
         private System.Threading.Timer statusUpdateTimer;
@@ -45,7 +45,7 @@ namespace AlveTro.Commander
             Application.DoEvents();
             Application.DoEvents();
             // Subscribe before the timer exists so the very first tick reaches the handler.
-            OnMaximum += statusUpdateTimer_Tick;
+            StatusUpdateTick += statusUpdateTimer_Tick;
             // One-shot timer: the period is Timeout.Infinite, and Callback re-arms it only after
             // the handlers return. Ticks therefore never overlap. They start about 73 ms apart,
             // plus however long each tick takes.
@@ -58,7 +58,7 @@ namespace AlveTro.Commander
         #region Timers
         void Callback(object state)
         {
-            if (OnMaximum != null) OnMaximum(this, null);
+            if (StatusUpdateTick != null) StatusUpdateTick(this, null);
 
             // Re-arming comes after the handler returns, so a slow status poll delays the next
             // tick instead of stacking a second one.
