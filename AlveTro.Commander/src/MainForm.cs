@@ -141,11 +141,10 @@ namespace AlveTro.Commander
                 toolStripMenuItemRotators.DropDownItems.Clear();
                 using (var profile = new Profile())
                 {
-                    List<KeyValuePair> list;
                     // Only Rotator registrations whose ProgID contains "ASCOM.PyxisUniversal" are
                     // listed, sorted by ProgID. Each item shows the registered display name. With
                     // no matches the menu is left empty.
-                    foreach (var pair in list = profile.RegisteredDevices("Rotator").Cast<KeyValuePair>().Where(pair => pair.Key.Contains("ASCOM.PyxisUniversal")).OrderBy(o => o.Key).ToList())
+                    foreach (var pair in profile.RegisteredDevices("Rotator").Cast<KeyValuePair>().Where(pair => pair.Key.Contains("ASCOM.PyxisUniversal")).OrderBy(o => o.Key).ToList())
                     {
                         ToolStripMenuItem item = new ToolStripMenuItem();
                         if (pair.Key == CurrentProgID) item.Checked = true;
