@@ -104,8 +104,8 @@ namespace AlveTro.Commander
 				this.CurrentFirmwareVersion = new System.Version(this.myRotator.Action("GetFirmwareVersion","") + ".0");
 				this.CurrentFirmLBL.Text = this.CurrentFirmwareVersion.ToString();
 				System.Version latestVersion;
-				string ErrMsg = string.Empty;
-				if (NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out ErrMsg))
+				string urlOrError = string.Empty;
+				if (NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out urlOrError))
 				{
 					this.NewFirmLBL.Text = latestVersion.ToString();
 				}
@@ -134,17 +134,17 @@ namespace AlveTro.Commander
 			{
 				Cursor = Cursors.WaitCursor;
 				System.Version latestVersion;
-				var ErrMsg = string.Empty;
-				if (!this.NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out ErrMsg))
+				var urlOrError = string.Empty;
+				if (!this.NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out urlOrError))
 				{
 					EventLogger.LogMessage("Unable to obtain most recent firmware from web server", TraceLevel.Error);
-					MessageBox.Show(ErrMsg, "Unable to obtain most recent firmware from web server. Do you have an Internet connection?");
+					MessageBox.Show(urlOrError, "Unable to obtain most recent firmware from web server. Do you have an Internet connection?");
 					return;
 				}
 				else
 				{
 					EventLogger.LogMessage("Attempting to auto-download new firmware hex file...", TraceLevel.Info);
-					this.hexFileSourcePath = ErrMsg;
+					this.hexFileSourcePath = urlOrError;
 					this.NewFirmLBL.Text = latestVersion.ToString();
 
 					EventLogger.LogMessage("Web server reported latest firmware version is: " + latestVersion.ToString(), TraceLevel.Info);
