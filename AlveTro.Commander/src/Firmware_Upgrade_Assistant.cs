@@ -414,12 +414,12 @@ namespace AlveTro.Commander
 					}
 				case clsHexFileParseEventArgs.EventType.Done:
 					{
-						var sender2 = (clsHex)sender;
+						var parsedHex = (clsHex)sender;
 						txtInfo.Text += "Hex-file successfully parsed" + Environment.NewLine;
 						txtInfo.Text += Environment.NewLine;
-						txtInfo.Text += sender2.progWordsUsed.ToString() + " program words found in " + sender2.progRowsUsed.ToString() + " rows " + Environment.NewLine;
-						txtInfo.Text += sender2.eeWordsUsed.ToString() + " EEprom words found " + Environment.NewLine;
-						txtInfo.Text += sender2.configWordsUsed.ToString() + " Configuration words found " + Environment.NewLine;
+						txtInfo.Text += parsedHex.progWordsUsed.ToString() + " program words found in " + parsedHex.progRowsUsed.ToString() + " rows " + Environment.NewLine;
+						txtInfo.Text += parsedHex.eeWordsUsed.ToString() + " EEprom words found " + Environment.NewLine;
+						txtInfo.Text += parsedHex.configWordsUsed.ToString() + " Configuration words found " + Environment.NewLine;
 						break;
 					}
 				default:
