@@ -495,13 +495,13 @@ namespace AlveTro.Commander
 			
 			var fileName = Path.GetFileNameWithoutExtension(openFileDialog.FileName);
 			var v = fileName.LastIndexOf('V');
-			bool flag = v > 0 ? false : true;
+			bool badFileName = v <= 0;
 			fileName = fileName.Substring(v + 1);
 			if (fileName.Split('.').Length != 3)
 			{
-				flag = true;
+				badFileName = true;
 			}
-			if (flag)
+			if (badFileName)
 			{
 				if (MessageBox.Show("The hex file you selected is not recognized as an acceptable Pyxis file because it does not have the expected filename format (Pyxis Vn.n.n.hex). Do you still want to continue with the upload?", "Bad Filename", MessageBoxButtons.YesNo) != DialogResult.Yes)
 				{
