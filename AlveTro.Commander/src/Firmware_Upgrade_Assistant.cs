@@ -104,8 +104,8 @@ namespace AlveTro.Commander
 				this.CurrentFirmwareVersion = new System.Version(this.myRotator.Action("GetFirmwareVersion","") + ".0");
 				this.CurrentFirmLBL.Text = this.CurrentFirmwareVersion.ToString();
 				System.Version latestVersion;
-				string ErrMsg = string.Empty;
-				if (NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out ErrMsg))
+				string urlOrError = string.Empty;
+				if (NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out urlOrError))
 				{
 					this.NewFirmLBL.Text = latestVersion.ToString();
 				}
@@ -134,17 +134,17 @@ namespace AlveTro.Commander
 			{
 				Cursor = Cursors.WaitCursor;
 				System.Version latestVersion;
-				var ErrMsg = string.Empty;
-				if (!this.NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out ErrMsg))
+				var urlOrError = string.Empty;
+				if (!this.NVC.GetLatestVersionInfo("PyxisFirmware", out latestVersion, out urlOrError))
 				{
 					EventLogger.LogMessage("Unable to obtain most recent firmware from web server", TraceLevel.Error);
-					MessageBox.Show(ErrMsg, "Unable to obtain most recent firmware from web server. Do you have an Internet connection?");
+					MessageBox.Show(urlOrError, "Unable to obtain most recent firmware from web server. Do you have an Internet connection?");
 					return;
 				}
 				else
 				{
 					EventLogger.LogMessage("Attempting to auto-download new firmware hex file...", TraceLevel.Info);
-					this.hexFileSourcePath = ErrMsg;
+					this.hexFileSourcePath = urlOrError;
 					this.NewFirmLBL.Text = latestVersion.ToString();
 
 					EventLogger.LogMessage("Web server reported latest firmware version is: " + latestVersion.ToString(), TraceLevel.Info);
@@ -414,12 +414,12 @@ namespace AlveTro.Commander
 					}
 				case clsHexFileParseEventArgs.EventType.Done:
 					{
-						var sender2 = (clsHex)sender;
+						var parsedHex = (clsHex)sender;
 						txtInfo.Text += "Hex-file successfully parsed" + Environment.NewLine;
 						txtInfo.Text += Environment.NewLine;
-						txtInfo.Text += sender2.progWordsUsed.ToString() + " program words found in " + sender2.progRowsUsed.ToString() + " rows " + Environment.NewLine;
-						txtInfo.Text += sender2.eeWordsUsed.ToString() + " EEprom words found " + Environment.NewLine;
-						txtInfo.Text += sender2.configWordsUsed.ToString() + " Configuration words found " + Environment.NewLine;
+						txtInfo.Text += parsedHex.progWordsUsed.ToString() + " program words found in " + parsedHex.progRowsUsed.ToString() + " rows " + Environment.NewLine;
+						txtInfo.Text += parsedHex.eeWordsUsed.ToString() + " EEprom words found " + Environment.NewLine;
+						txtInfo.Text += parsedHex.configWordsUsed.ToString() + " Configuration words found " + Environment.NewLine;
 						break;
 					}
 				default:
@@ -495,13 +495,13 @@ namespace AlveTro.Commander
 			
 			var fileName = Path.GetFileNameWithoutExtension(openFileDialog.FileName);
 			var v = fileName.LastIndexOf('V');
-			bool flag = v > 0 ? false : true;
+			bool badFileName = v <= 0;
 			fileName = fileName.Substring(v + 1);
 			if (fileName.Split('.').Length != 3)
 			{
-				flag = true;
+				badFileName = true;
 			}
-			if (flag)
+			if (badFileName)
 			{
 				if (MessageBox.Show("The hex file you selected is not recognized as an acceptable Pyxis file because it does not have the expected filename format (Pyxis Vn.n.n.hex). Do you still want to continue with the upload?", "Bad Filename", MessageBoxButtons.YesNo) != DialogResult.Yes)
 				{
