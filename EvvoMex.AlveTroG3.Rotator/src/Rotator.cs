@@ -146,7 +146,7 @@ namespace EvvoMex.AlveTroG3
                 throw new ApplicationException("The requested action (" + actionName + ") is not supported by this driver.");
             }
 
-            bool requestedProtectionMode;
+            bool requestedBacklashCompEnabled;
 
             switch (actionName)
             {
@@ -201,10 +201,10 @@ namespace EvvoMex.AlveTroG3
                     break;
 
                 case "SetBacklashCompEnabled":
-                    requestedProtectionMode = Boolean.Parse(actionParameters);
+                    requestedBacklashCompEnabled = Boolean.Parse(actionParameters);
                     lock (lockObj)
                     {
-                        RotatorController.SetBacklashCompensationMode(requestedProtectionMode);
+                        RotatorController.SetBacklashCompensationMode(requestedBacklashCompEnabled);
                     }
                     break;
 
