@@ -676,13 +676,13 @@ namespace EvvoMex.AlveTroG3
             // Picks the shortest signed offset, in the range -180..180: current 350 with desired 0
             // gives -350, which becomes +10.
             desiredPos %= 360.0;
-            double SkyPaOffset = desiredPos - currentPos;
-            double abs = Math.Abs(SkyPaOffset);
+            double offset = desiredPos - currentPos;
+            double abs = Math.Abs(offset);
             if (abs > 180.0) {
                 abs = 360.0 - abs;
-                SkyPaOffset = SkyPaOffset < 0.0 ? abs : -abs;
+                offset = offset < 0.0 ? abs : -abs;
             }
-            return SkyPaOffset;
+            return offset;
 	    }
     }
 }
