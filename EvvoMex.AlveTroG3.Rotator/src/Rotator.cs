@@ -667,8 +667,7 @@ namespace EvvoMex.AlveTroG3
 
         private void RedefineSkyPAOffset(double desiredCurrentPosition)
         {
-            double skyOffset = calculateNewOffset(UnOffsetPosition, desiredCurrentPosition);
-            SkyPAOffset = (float)skyOffset;
+            SkyPAOffset = (float)calculateNewOffset(UnOffsetPosition, desiredCurrentPosition);
 	    }
         
         private double calculateNewOffset(double currentPos, double desiredPos)
