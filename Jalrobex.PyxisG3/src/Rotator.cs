@@ -199,7 +199,7 @@ namespace Jalrobex.PyxisG3
 			{
 				// Any bind or validation failure keeps the previous status rather than replacing
 				// it with a partial record.
-				EventLogger.LogMessage(e.Message.ToString(), TraceLevel.Error);
+				EventLogger.LogMessage(e.Message, TraceLevel.Error);
 				// Unexpected data handled, ignore
 			}
 		}
