@@ -146,7 +146,7 @@ namespace EvvoMex.AlveTroG3
                 throw new ApplicationException("The requested action (" + actionName + ") is not supported by this driver.");
             }
 
-            bool requestedProtectionMode;
+            bool requestedBacklashCompEnabled;
 
             switch (actionName)
             {
@@ -201,10 +201,10 @@ namespace EvvoMex.AlveTroG3
                     break;
 
                 case "SetBacklashCompEnabled":
-                    requestedProtectionMode = Boolean.Parse(actionParameters);
+                    requestedBacklashCompEnabled = Boolean.Parse(actionParameters);
                     lock (lockObj)
                     {
-                        RotatorController.SetBacklashCompensationMode(requestedProtectionMode);
+                        RotatorController.SetBacklashCompensationMode(requestedBacklashCompEnabled);
                     }
                     break;
 
@@ -667,8 +667,7 @@ namespace EvvoMex.AlveTroG3
 
         private void RedefineSkyPAOffset(double desiredCurrentPosition)
         {
-            double skyOffset = calculateNewOffset(UnOffsetPosition, desiredCurrentPosition);
-            SkyPAOffset = (float)skyOffset;
+            SkyPAOffset = (float)calculateNewOffset(UnOffsetPosition, desiredCurrentPosition);
 	    }
         
         private double calculateNewOffset(double currentPos, double desiredPos)
@@ -676,13 +675,13 @@ namespace EvvoMex.AlveTroG3
             // Picks the shortest signed offset, in the range -180..180: current 350 with desired 0
             // gives -350, which becomes +10.
             desiredPos %= 360.0;
-            double SkyPaOffset = desiredPos - currentPos;
-            double abs = Math.Abs(SkyPaOffset);
+            double offset = desiredPos - currentPos;
+            double abs = Math.Abs(offset);
             if (abs > 180.0) {
                 abs = 360.0 - abs;
-                SkyPaOffset = SkyPaOffset < 0.0 ? abs : -abs;
+                offset = offset < 0.0 ? abs : -abs;
             }
-            return SkyPaOffset;
+            return offset;
 	    }
     }
 }
