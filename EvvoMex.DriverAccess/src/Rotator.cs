@@ -89,8 +89,7 @@ namespace EvvoMex.DriverAccess
                 Type t = asm.GetType(className);
                 // The plug-in class needs a public constructor taking one int, the instance
                 // number; otherwise MissingMethodException is thrown.
-                object o = Activator.CreateInstance(t, new object[] { instanceID });
-                return (EvvoMex.Rotator.IRotator)o;
+                return (EvvoMex.Rotator.IRotator)Activator.CreateInstance(t, new object[] { instanceID });
             }
             else
                 throw new FileNotFoundException("Unable to load needed DLL: " + fileName + Environment.NewLine + "Please run the installer to repair the installation.");
