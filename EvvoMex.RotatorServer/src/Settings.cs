@@ -6,7 +6,7 @@ namespace EvvoMex.RotatorServer
     internal class ServerSettings
     {
         static string dataPath = (Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\").ToString();
-        internal static string instanceDataFileName = "ServerSettings.xml";
+        internal static string settingsFileName = "ServerSettings.xml";
         internal static Settings Default { get; set; }
         /// <summary>
         /// A missing or unreadable settings file yields defaults instead of an exception.
@@ -15,7 +15,7 @@ namespace EvvoMex.RotatorServer
         {
             try
             {
-                Default = FileSerializer.DeSerializeObjectFromFile<Settings>(dataPath + instanceDataFileName);
+                Default = FileSerializer.DeSerializeObjectFromFile<Settings>(dataPath + settingsFileName);
             }
             catch
             {
@@ -31,7 +31,7 @@ namespace EvvoMex.RotatorServer
         {
             try
             {
-                FileSerializer.SerializeObject(Default ?? new Settings(), dataPath + instanceDataFileName);
+                FileSerializer.SerializeObject(Default ?? new Settings(), dataPath + settingsFileName);
             }
             catch (Exception e)
             {
@@ -48,7 +48,7 @@ namespace EvvoMex.RotatorServer
             Default = new Settings();
             try
             {
-                FileSerializer.SerializeObject(Default ?? new Settings(), dataPath + instanceDataFileName);
+                FileSerializer.SerializeObject(Default ?? new Settings(), dataPath + settingsFileName);
             }
             catch (Exception e)
             {
