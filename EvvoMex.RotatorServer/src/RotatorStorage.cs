@@ -13,7 +13,7 @@ namespace EvvoMex.RotatorServer
     /// </summary>
     static class RotatorStorage
     {
-        static string dataPath = (Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\").ToString();
+        static string dataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\";
         internal static string instanceDataFileName = "InstanceData.xml";
 
         static RotatorStorage()

@@ -5,7 +5,7 @@ namespace EvvoMex.RotatorServer
 {
     internal class ServerSettings
     {
-        static string dataPath = (Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\").ToString();
+        static string dataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Jalrobex\PyxisData\";
         internal static string settingsFileName = "ServerSettings.xml";
         internal static Settings Default { get; set; }
         /// <summary>
