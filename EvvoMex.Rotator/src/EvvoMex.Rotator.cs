@@ -66,7 +66,7 @@ namespace EvvoMex.Rotator
             // instances equal under Equals always produce the same hash. The joined text can
             // coincide for different pairs only if the GUID text ends in digits, and that only
             // costs a hash collision, not a wrong equality.
-            return Convert.ToString(this.DriverGUID.ToString() + this.InstanceID.ToString()).GetHashCode();
+            return (this.DriverGUID.ToString() + this.InstanceID.ToString()).GetHashCode();
         }
     }
 
