@@ -33,11 +33,11 @@ namespace EvvoMex.Utilities
             {
                 var xml = new XmlDocument();
                 var serializer = new XmlSerializer(serializableObject.GetType());
-                var fileINfo = new FileInfo(filePathAndName);
+                var fileInfo = new FileInfo(filePathAndName);
 
                 // Creates any missing folders in the path; this does nothing if they already
                 // exist.
-                fileINfo.Directory.Create(); // just to make sure file path exists
+                fileInfo.Directory.Create(); // just to make sure file path exists
 
                 using (var stream = new MemoryStream())
                 {
