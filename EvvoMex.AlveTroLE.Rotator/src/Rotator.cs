@@ -29,7 +29,7 @@ namespace EvvoMex.AlveTroLE
 
 		readonly InstancedSettings SettingsStorage;
 
-		readonly int InstaceID;
+		readonly int InstanceID;
 
 		public float SkyPAOffset { 
 			get; 
@@ -42,7 +42,7 @@ namespace EvvoMex.AlveTroLE
 
 		public Rotator(int instanceID)
 		{
-			InstaceID = instanceID;
+			InstanceID = instanceID;
 			SettingsStorage = new InstancedSettings(instanceID, AttributeAccess.GetDriverGuid(typeof (Rotator)));
 			
 			RotatorManager = new Jalrobex.PyxisLE.Rotators();
@@ -519,7 +519,7 @@ namespace EvvoMex.AlveTroLE
 
 		public int ConnectedCount { get; set; }
 
-		public int DriverInstanceID { get { return InstaceID; } }
+		public int DriverInstanceID { get { return InstanceID; } }
 
 		public string Description
 		{
