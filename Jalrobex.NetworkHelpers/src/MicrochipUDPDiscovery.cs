@@ -37,7 +37,7 @@ namespace Jalrobex.NetworkHelpers
             GlobalUDP.UDPClient = new UdpClient();
             GlobalUDP.EP = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 30303);
             var LocalEP = new IPEndPoint(IPAddress.Any, 30303);
-            GlobalUDP.UDPClient.Client.Bind((EndPoint)LocalEP);
+            GlobalUDP.UDPClient.Client.Bind(LocalEP);
             GlobalUDP.UDPClient.EnableBroadcast = true;
             GlobalUDP.UDPClient.MulticastLoopback = false;
             // The struct is boxed into AsyncState, so each callback gets its own copy.
