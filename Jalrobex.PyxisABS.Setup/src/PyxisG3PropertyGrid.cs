@@ -46,8 +46,7 @@ namespace Jalrobex.PyxisABS.Setup
             get
             {
                 CheckIfConnected();
-                var firmwareVersion = myPyxis.Action("GetFirmwareVersion", String.Empty);
-                return firmwareVersion;
+                return myPyxis.Action("GetFirmwareVersion", String.Empty);
             }
         }
 
@@ -58,8 +57,7 @@ namespace Jalrobex.PyxisABS.Setup
             get
             {
                 CheckIfConnected();
-                var nickname = myPyxis.Action("GetDeviceNickname", String.Empty);
-                return nickname;
+                return myPyxis.Action("GetDeviceNickname", String.Empty);
             }
             set
             {
