@@ -146,15 +146,15 @@ namespace Jalrobex.PyxisABS.Setup
         {
             try
             {
-                // Invoke runs usl on the UI thread, so this may be called from the timer.
-                this.Invoke(new StatusLabelUpdater(usl), s);
+                // Invoke runs SetStatusLabelText on the UI thread, so this may be called from the timer.
+                this.Invoke(new StatusLabelUpdater(SetStatusLabelText), s);
             }
             catch
             {
             }
         }
 
-        void usl(string s)
+        void SetStatusLabelText(string s)
         {
             labelStatus.Text = s;
             Application.DoEvents();
