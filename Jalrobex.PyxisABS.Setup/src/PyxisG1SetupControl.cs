@@ -58,11 +58,11 @@ namespace Jalrobex.PyxisABS.Setup
                 }
             }
         }
-        public override void PreformDeviceUpdate()
+        public override void PerformDeviceUpdate()
         {
             try
             {
-                base.PreformDeviceUpdate();
+                base.PerformDeviceUpdate();
                 // A failed update that leaves the rotator disconnected also disables the motion
                 // controls.
                 if (this.myRotator.Connected == false)

@@ -164,11 +164,11 @@ namespace Jalrobex.PyxisABS.Setup
             }
         }
 
-        public override void PreformDeviceUpdate()
+        public override void PerformDeviceUpdate()
         {
             try
             {
-                base.PreformDeviceUpdate();              
+                base.PerformDeviceUpdate();              
             }
             catch (Exception ex)
             {

@@ -36,7 +36,7 @@ namespace Jalrobex.PyxisABS.Setup
         {
             try
             {
-                PreformDeviceUpdate();
+                PerformDeviceUpdate();
             }
             catch
             {
@@ -44,7 +44,7 @@ namespace Jalrobex.PyxisABS.Setup
             }
         }
 
-        public virtual void PreformDeviceUpdate()
+        public virtual void PerformDeviceUpdate()
         {
             if (myRotator.Connected)
                 UpdateStateConnected();
@@ -117,7 +117,7 @@ namespace Jalrobex.PyxisABS.Setup
             try
             {
                 if (myRotator.Connected != shownConnected)
-                    PreformDeviceUpdate();
+                    PerformDeviceUpdate();
             }
             catch
             {
