@@ -135,7 +135,7 @@ namespace Jalrobex.DriverAccess
             // selection stays as it was.
             foreach (TabPage tp in tabControlInstances.TabPages)
             {
-                RotatorInstance ri = new RotatorInstance(((tp.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tp.Controls[0]) as PyxisSetupControl).RontatorInstance);
+                RotatorInstance ri = new RotatorInstance(((tp.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tp.Controls[0]) as PyxisSetupControl).RotatorInstanceID);
                 if (ri.Equals(InstancedSettings.Settings.MyRotatorInstance))
                 {
                     tabControlInstances.SelectedIndex = tabControlInstances.TabPages.IndexOf(tp);
@@ -293,7 +293,7 @@ namespace Jalrobex.DriverAccess
                 {
                     // The instance is read from the tab's control, not by index into
                     // rotatorInstances, because skipped instances can put the two out of step.
-                    RotatorInstance ri = new RotatorInstance(((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RontatorInstance);
+                    RotatorInstance ri = new RotatorInstance(((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorInstanceID);
                     InstancedSettings.Settings.MyRotatorInstance = ri;
                     InstancedSettings.Save();
                 }
@@ -316,7 +316,7 @@ namespace Jalrobex.DriverAccess
             {
                 try
                 {
-                    RotatorInstance ri = new RotatorInstance(((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RontatorInstance);
+                    RotatorInstance ri = new RotatorInstance(((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorInstanceID);
                     // The default is kept on the server, not in the local settings.
                     APIAccess.Access.Post<RotatorInstance>(new RestRequest("Instances/Default/"), ri);
                     InstancedSettings.Save();
@@ -346,7 +346,7 @@ namespace Jalrobex.DriverAccess
                 {
                     // Build the instance before disposing the control, since its values come from
                     // that control.
-                    RotatorInstance ri = new RotatorInstance(((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RontatorInstance);
+                    RotatorInstance ri = new RotatorInstance(((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorGuid, ((tabControlInstances.SelectedTab.Controls[0]) as PyxisSetupControl).RotatorInstanceID);
                     tabControlInstances.SelectedTab.Controls[0].Dispose();
                     APIAccess.Access.Delete<RotatorInstance>(new RestRequest("Delete/Instance/" + ri.DriverGUID + "/" + ri.InstanceID));
                     InstancedSettings.Save();

@@ -20,7 +20,7 @@ namespace Jalrobex.PyxisABS.Setup
 
             myRotator = rotator;
             RotatorGuid = rotator.DriverGUID;
-            RontatorInstance = rotator.DriverInstanceID;
+            RotatorInstanceID = rotator.DriverInstanceID;
 
             // Sleep and Wake are shown only by a control whose driver handles them.
             tableLayoutPanelMotion.Visible = GetType().GetMethod(nameof(ButtonWake_Click)).DeclaringType != typeof(PyxisSetupControl);
@@ -30,7 +30,7 @@ namespace Jalrobex.PyxisABS.Setup
 
         public Guid RotatorGuid { get; }
 
-        public int RontatorInstance { get; }
+        public int RotatorInstanceID { get; }
 
         private void PyxisSetupControl_Load(object sender, EventArgs e)
         {
